@@ -1,0 +1,29 @@
+using Utils.Debug.Views;
+using System;
+using UnityEngine;
+
+public class DebugViewGlobeMousePosition : DebugViewTextBase
+{
+
+	#region implemented abstract members of DebugViewTextBase
+
+	public override string viewName	{ get { return "GlobeMousePosition"; } }
+	protected override string debugText {
+		get {
+			RaycastHit hit;
+			// Casts from the main camera through the mouse and takes the first collider hit, so
+			// any collider, not only the globe, gives coordinates.
+			if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit))
+			{
+				var coords = GlobeMaths.WorldToCoordinates (hit.point);
+				return "X: " + coords.x.RoundTo (4)  + " Y: " + coords.y.RoundTo (4);
+			}
+			// When nothing is under the mouse the readout is blank.
+			return String.Empty;
+		}
+	}
+
+	#endregion
+
+	private static IDebugViewController debugViewController { get { return GameViews.Static.debugViewController; } }
+}

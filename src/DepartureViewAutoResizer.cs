@@ -1,0 +1,68 @@
+using UnityEngine;
+using System.Collections;
+using UnityEngine.UI;
+using Utils;
+
+/// <summary>
+/// Grows or shrinks the panel to the summed height of its direct children.
+/// </summary>
+public class DepartureViewAutoResizer : MonoBehaviour
+{
+	public float moveSpeed = 0.25f;
+	public VerticalLayoutGroup extraContents;
+
+	RectTransform ourTransform;
+
+	// Use this for initialization
+	void Awake ()
+	{
+		ourTransform = (RectTransform) transform;
+	}
+
+	void OnEnable ()
+	{
+		StartCoroutine(WaitFrameAndUpdateHeightToDesiredHeight());
+	}
+
+	/// <summary>
+	/// Waits two frame ends so the layout has sized the new children before the height is measured.
+	/// </summary>
+	IEnumerator WaitFrameAndUpdateHeightToDesiredHeight ()
+	{
+		yield return new WaitForEndOfFrame();
+		yield return new WaitForEndOfFrame();
+		var desiredHeight = CalculateDesiredHeight();
+		UpdateHeightTo (desiredHeight);
+	}
+
+	
+	// Update is called once per frame
+	void Update ()
+	{
+		var desiredHeight = CalculateDesiredHeight();
+
+		// The step uses unscaledTime, time since startup rather than a frame delta, so the step
+		// keeps growing the longer the game runs.
+		var actualHeight = Maths.MoveTowards(ourTransform.sizeDelta.y, desiredHeight, moveSpeed * UnityEngine.Time.unscaledTime);
+		UpdateHeightTo (actualHeight);
+	}
+
+	float CalculateDesiredHeight ()
+	{
+		float currentHeight = 0f;
+		for (int i = 0; i < transform.childCount; i++)
+		{
+			var childTransform = transform.GetChild(i);
+			var childRectTransform = childTransform.GetComponent<RectTransform>();
+			currentHeight += childRectTransform.GetHeight();
+		}
+
+		return currentHeight;
+	}
+
+	void UpdateHeightTo (float newHeight)
+	{
+		var rectTransform = (RectTransform) transform;
+		rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, newHeight);
+	}
+}

@@ -1,0 +1,14 @@
+using Utils;
+using UnityEngine;
+
+namespace GameData
+{
+	/// <summary>
+	/// Read-only access to the traveller's cash.
+	/// </summary>
+	public interface IMoney
+	{
+		MoneyValue GetCurrentAvailableCash ();
+	}
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members, so only its presence on an object can matter.
+/// </summary>
+public class SimpleEventSystem : MonoBehaviour
+{
+}

@@ -1,0 +1,318 @@
+using UnityEngine;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Teltedor
+{
+	public class GetVariableLogicFunction : LogicFunction
+	{
+		LogicValue variableNameValue;
+		
+		public GetVariableLogicFunction(List<object> parameters)
+		{
+			this.variableNameValue = LogicValue.CreateWithDefinition(parameters[0]);
+		}
+		
+		public override object EvaluateInContext (LogicContext context)
+		{
+			var varName = variableNameValue.EvaluateAsStringInContext(context);
+			var value = context.GetVariable(varName);
+			if(value != null) {
+				// Negation applies only to numeric values; other types come back unnegated.
+				if(ObjectIsNumber(value) && negated) {
+					bool result = !Convert.ToBoolean(value);
+					return result;
+				}
+				return value;
+			} else {
+				Debug.LogWarning("GetVariableLogicFunction: Non-existent variable " + varName + ". Quietly returning zero/false.");
+				if(negated) {
+					// A missing variable reads as 0, or as 1 when the function is negated, so an
+					// unset flag counts as not set.
+					return (Int64)1;
+				}
+				return (Int64)0;
+			}
+		}
+	}
+	
+	public class SetVariableLogicFunction : LogicFunction
+	{
+		public LogicValue variableNameValue;
+		public LogicValue valueToAssign;
+		
+		public SetVariableLogicFunction(List<object> parameters)
+		{
+			this.variableNameValue = LogicValue.CreateWithDefinition(parameters[0]);
+			this.valueToAssign = LogicValue.CreateWithDefinition(parameters[1]);
+		}
+		
+		public override object EvaluateInContext (LogicContext context)
+		{
+			var varName = variableNameValue.EvaluateAsStringInContext(context);
+			var value = valueToAssign.EvaluateInContext(context);
+			
+			// A non-number is logged and still stored. A null value throws here when ToString is
+			// called.
+			if(!ObjectIsNumber(value)) {
+				Debug.LogError("Value was expected to be a number: " + value.ToString());
+			}
+			
+			context.SetVariable(varName, value);
+			return value;
+		}
+	}
+
+	public class HasReadLogicFunction : LogicFunction
+	{
+		public LogicValue valStitchName;
+		
+		public HasReadLogicFunction(List<object> parameters)
+		{
+			this.valStitchName = LogicValue.CreateWithDefinition(parameters[0]);
+		}
+		
+		public override object EvaluateInContext (LogicContext context)
+		{
+			var stitchName = valStitchName.EvaluateAsStringInContext(context);
+			bool hasRead = false;
+			// Read history is only available when the context is owned by a story chunk; otherwise
+			// this reads as unread.
+			if(context.contextOwner != null) {
+				var chunk = context.contextOwner as StoryChunk;
+				if(chunk != null) {
+					hasRead = chunk.HasReadStitchNamed(stitchName);
+				}
+			}
+			
+			return BoolReturnValue(hasRead);
+		}
+	}
+
+	/// <summary>
+	/// Every operand is converted to Int64, so fractions are truncated and booleans count as 0 or
+	/// 1.
+	/// </summary>
+	public class BinaryLogicFunction : LogicFunction
+	{	
+		static Dictionary<string, Operator> operatorNames;
+		Operator op;
+		LogicValue value1;
+		LogicValue value2;
+
+		public BinaryLogicFunction(string funcName, List<object> parameters)
+		{
+			op = operatorNames[funcName];
+			value1 = LogicValue.CreateWithDefinition(parameters[0]);
+			value2 = LogicValue.CreateWithDefinition(parameters[1]);
+		}
+		
+		public override object EvaluateInContext (LogicContext context)
+		{	
+			object value1Object = value1.EvaluateInContext(context);
+			object value2Object = value2.EvaluateInContext(context);
+			
+			Int64 num1 = 0;
+			Int64 num2 = 0;
+			
+			if(value1Object == null) {
+				Debug.LogError("Argument to binary logic function don't exist");
+			} else{
+				// Conversion throws for values that cannot be converted to a number; null operands
+				// are logged and then count as 0.
+				num1 = Convert.ToInt64(value1Object);
+			}
+			
+			if(value2Object == null) {
+				Debug.LogError("Argument to binary logic function don't exist");
+			} else {
+				num2 = Convert.ToInt64(value2Object);
+			}
+			
+			// Operators are checked in enum order, so booleans and numbers share the same integer
+			// comparison.
+			if(op == Operator.Equals || op == Operator.NotEquals) {
+				bool result = (num1 == num2);
+				bool opResult = (op == Operator.NotEquals) ? !result : result;
+				return opResult;
+			}
+			else if(op == Operator.And || op == Operator.Or) {
+				// Actually just two kinds of equality (equal to 0, or not)
+				bool bool1 = (num1 != 0);
+				bool bool2 = (num2 != 0);
+				
+				if(op == Operator.And) {
+					return bool1 && bool2;
+				}
+				else {
+					return bool1 || bool2;
+				}
+			}
+			
+			// Comparator
+			else if(op == Operator.GreaterThan || op == Operator.GreaterThanOrEqualTo ||
+			   op == Operator.LessThan || op == Operator.LessThanOrEqualTo) {
+				if(op == Operator.GreaterThan) {
+					return num1 > num2;
+				}
+				else if (op == Operator.GreaterThanOrEqualTo) {
+					return num1 >= num2;
+				}
+				else if (op == Operator.LessThan) {
+					return num1 < num2;
+				}
+				else if (op == Operator.LessThanOrEqualTo) {
+					return num1 <= num2;
+				}
+			}
+			
+			// Arithmetic
+			else {
+				if(op == Operator.Add) {
+					return num1+num2;
+				}
+				else if(op == Operator.Subtract) {
+					return num1-num2;
+				}
+				else if(op == Operator.Multiply) {
+					return num1*num2;
+				}
+				else if(op == Operator.Divide) {
+					// Integer division truncates toward zero: 7 divided by 2 is 3, and -7 divided
+					// by 2 is -3. A zero divisor throws.
+					return num1/num2;
+				}
+				else if(op == Operator.Mod) {
+					// The remainder takes the sign of the dividend: -7 mod 3 is -1.
+					return num1%num2;
+				}
+			}
+			
+			Debug.LogError("Operator not found?");
+			return 0;
+		}
+
+		enum Operator { And, Or, Equals, NotEquals, GreaterThan, GreaterThanOrEqualTo, LessThan, LessThanOrEqualTo, Add, Subtract, Multiply, Divide, Mod };
+
+		public static bool IsOperatorName(string operatorName)
+		{
+			return operatorNames.ContainsKey (operatorName);
+		}
+
+		
+		/// <summary>
+		/// The table is filled once, when the type is first used, before any operator lookup.
+		/// </summary>
+		static BinaryLogicFunction() {
+			Dictionary<string, Operator> names = new Dictionary<string, Operator>();
+			names.Add("And", Operator.And);
+			names.Add("Or", Operator.Or);
+			names.Add("Equals", Operator.Equals);
+			names.Add("NotEquals", Operator.NotEquals);
+			names.Add("GreaterThan", Operator.GreaterThan);
+			names.Add("GreaterThanOrEqualTo", Operator.GreaterThanOrEqualTo);
+			names.Add("LessThan", Operator.LessThan);
+			names.Add("LessThanOrEqualTo", Operator.LessThanOrEqualTo);
+			names.Add("Add", Operator.Add);
+			names.Add("Subtract", Operator.Subtract);
+			names.Add("Multiply", Operator.Multiply);
+			names.Add("Divide", Operator.Divide);
+			names.Add("Mod", Operator.Mod);
+			operatorNames = names;
+		}
+	}
+
+	/// <summary>
+	/// Base class for callable logic values; negated flips boolean results for the Not variants of
+	/// functions.
+	/// </summary>
+	public abstract class LogicFunction : LogicValue
+	{
+		protected bool negated;
+		protected LogicFunction() {}
+		
+		public bool BoolReturnValue(bool evaluatedBool)
+		{
+			if(negated) {
+				return !evaluatedBool;
+			} else {
+				return evaluatedBool;
+			}
+		}
+		
+		public static LogicFunction CreateFunctionWithDefinition(IDictionary<string,object> dictionary)
+		{
+			// Convenience code to allow infix math syntax
+			if(dictionary.ContainsKey("get")) {
+				return new GetVariableLogicFunction(new List<object>{dictionary["get"]});
+			} else if(dictionary.ContainsKey("set")) {
+				var prms = dictionary["set"] as List<object>;
+				return new SetVariableLogicFunction(prms);
+			} else {
+				// "params" is required on this path and throws when it is absent.
+				object prms = dictionary["params"];
+				if(dictionary.ContainsKey("func")) {
+					string funcName = dictionary["func"] as string;
+					return CreateFunctionNamed(funcName, prms as List<object>);
+				} else {
+					string buildingBlockName = dictionary["buildingBlock"] as string;
+					return new BuildingBlockFunction(buildingBlockName, prms as Dictionary<string,object>);
+				}
+			}
+		}
+		
+		public static LogicFunction CreateFunctionNamed(string funcName, List<object> parameters)
+		{
+			switch(funcName) 
+			{
+			case "SetVariable":
+				return new SetVariableLogicFunction(parameters);
+			case "GetVariable":
+			case "FlagIsSet":
+				return new GetVariableLogicFunction(parameters);
+			case "FlagIsNotSet":
+				return new GetVariableLogicFunction(parameters) { negated = true };
+			case "SetFlag":
+			case "UnsetFlag":
+				// Flags are stored as booleans rather than numbers; SetFlag stores true and
+				// UnsetFlag stores false.
+				return new SetVariableLogicFunction(new List<object>() {
+					parameters[0],
+					(funcName == "SetFlag")?true:false
+				});
+			case "HasRead":
+				return new HasReadLogicFunction(parameters);
+			case "HasNotRead":
+				return new HasReadLogicFunction(parameters) { negated = true };
+
+			case "Increment":
+				return new IncrementLogicFunction(parameters, 1);
+			case "Decrement":
+				return new IncrementLogicFunction(parameters, -1);
+			case "Not":
+				return new NotLogicFunction(parameters);
+			case "Log10":
+				return new Log10LogicFunction(parameters);
+			default:
+				if(BinaryLogicFunction.IsOperatorName (funcName)) {
+					return new BinaryLogicFunction(funcName, parameters);
+				}
+				break;
+			}
+			
+			Debug.LogError("LogicFunction not recognised: " + funcName);
+			// An unknown name returns null, so callers fail later, when they evaluate the
+			// function.
+			return null;
+		}
+		
+
+		
+		public static bool DictionaryContainsFunction(Dictionary<string, object> dictionary)
+		{
+			return dictionary.ContainsKey("func") || dictionary.ContainsKey("buildingBlock") ||
+				dictionary.ContainsKey("get") || dictionary.ContainsKey("set");
+		}
+	}
+}
