@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Utils;
 
 [RequireComponent( typeof( Camera ) )]
 public sealed class CameraListener : MonoBehaviour, ICameraListener

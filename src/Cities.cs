@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System;
 using GameData;
 using GameResources.MapData;
-using Utils;
+using RouteFinder = GameResources.MapData.RouteFinder;
 
 public class Cities: MonoBehaviour, ICities{
 	#region Public

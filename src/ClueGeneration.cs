@@ -12,7 +12,6 @@ using RouteFinder = GameResources.MapData.RouteFinder.RouteFinder;
 using ComputedRoute = GameResources.MapData.RouteFinder.ComputedRoute;
 using GenerousCriteria = Game.Player.GenerousCriteria;
 
-using Utils;
 
 public class ClueGeneration : MonoBehaviour, IClueGeneration
 {
@@ -42,11 +41,11 @@ public class ClueGeneration : MonoBehaviour, IClueGeneration
 		else {
 			clueTypeToUse = Clue.ClueType.DataCityUnavailableFeatures;
 		}
-		// Relies on the ClueType enum order: every type from the starting value up to Count is
+		// Relies on the ClueType enum order: every type from the starting value up to FinalClueType is
 		// tried. Starting at CityFact includes city facts only for the next scheduled city. Other
 		// cities start at DataCityUnavailableFeatures, so reordering the enum changes which clue
 		// types are offered.
-		for (Clue.ClueType clueType = clueTypeToUse; clueType < Clue.ClueType.Count; clueType++) {
+		for (Clue.ClueType clueType = clueTypeToUse; clueType < Clue.ClueType.FinalClueType; clueType++) {
 
 			IList<Clue> cluesAboutCity = ClueForCityOfType(city, clueType, preExistingClues);
 			if (cluesAboutCity.Count > 0) {

@@ -127,8 +127,8 @@ public class Conversation : IConversation
 	/// </summary>
 	void ClockHourChangedTo( Utils.Time time ) {
 
-		if ( time >= Constants.kTimeToForceRoughSleeping &&
-			time < Constants.kPlayerMorningTime ) {
+		if ( time >= Game.Player.Constants.kTimeToForceRoughSleeping &&
+			time < Game.Player.Constants.kPlayerMorningTime ) {
 			
 			GameRequestedConversationFinish ();
 		}

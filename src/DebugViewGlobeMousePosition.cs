@@ -1,4 +1,4 @@
-using Utils.Debug.Views;
+using static Utils.Debug.Views;
 using System;
 using UnityEngine;
 
@@ -16,7 +16,7 @@ public class DebugViewGlobeMousePosition : DebugViewTextBase
 			if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit))
 			{
 				var coords = GlobeMaths.WorldToCoordinates (hit.point);
-				return "X: " + coords.x.RoundTo (4)  + " Y: " + coords.y.RoundTo (4);
+				return "X: " + Math.Round (coords.x, 4)  + " Y: " + Math.Round (coords.y, 4);
 			}
 			// When nothing is under the mouse the readout is blank.
 			return String.Empty;

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
-using Utils.Debug.Views;
+using static Utils.Debug.Views;
 
 public class DebugViewList : DebugViewTextBase
 {

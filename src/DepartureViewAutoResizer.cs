@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using Utils;
+using Maths = Utils.Maths;
 
 /// <summary>
 /// Grows or shrinks the panel to the summed height of its direct children.

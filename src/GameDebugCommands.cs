@@ -4,11 +4,12 @@ using Opencoding.CommandHandlerSystem;
 
 using GameData;
 using GameResources;
-using Utils;
+using UserData = Utils.UserData;
 
 using Debug = UnityEngine.Debug;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>
 /// Console commands for debugging, registered only in debug builds. Each handler also checks
@@ -384,7 +385,7 @@ public class GameDebugCommands : MonoBehaviour
     public void GiveStoreAchievement(string achievementName)
     {
         if (Debug.isDebugBuild && !string.IsNullOrEmpty(achievementName)) {
-            bool result = store.GiveAchievement(achievementName);
+            store.GiveAchievement(achievementName);
         }
     }
 
@@ -392,7 +393,7 @@ public class GameDebugCommands : MonoBehaviour
     public void ClearStoreAchievement(string achievementName)
     {
         if (Debug.isDebugBuild && !string.IsNullOrEmpty(achievementName)) {
-            bool result = store.ClearAchievement(achievementName);
+            store.ClearAchievement(achievementName);
         }
     }
 
@@ -410,7 +411,7 @@ public class GameDebugCommands : MonoBehaviour
     public void SetStoreStatInt(string statName, int value)
     {
         if (Debug.isDebugBuild && !string.IsNullOrEmpty(statName)) {
-            bool result = store.SetStat(statName, value);
+            store.SetStat(statName, value);
         }
     }
 
@@ -427,7 +428,7 @@ public class GameDebugCommands : MonoBehaviour
     public void SetStoreStatFloat(string statName, float value)
     {
         if (Debug.isDebugBuild && !string.IsNullOrEmpty(statName)) {
-            bool result = store.SetStat(statName, value);
+            store.SetStat(statName, value);
         }
     }
 

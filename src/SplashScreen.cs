@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-using GameSetup = Game.GameSetup;
 using IGame = Game.IGame;
 
 #pragma warning disable 0649  // Disables warnings about fields that are never assigned to, since some are set from the Unity Scene Editor.

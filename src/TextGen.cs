@@ -1,21 +1,15 @@
 using Game;
 using GameData;
-using GameData.Constants;
+using Weekday = GameData.Constants.Weekday;
 using GameData.Journeys;
-using GameData.MapData;
-using GameData.NPCs;
-using GameData.Quests;
 using GameResources.Items;
 using GameResources.MapData;
-using GameResources.NPCs;
-using GameResources.Quests;
-using GameResources.UI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Utils;
+using Time = Utils.Time;
 
 public static class TextGen
 {
@@ -713,7 +707,7 @@ public static class TextGen
                 }
                 break;
 
-            case ItemType.Set:
+            case ItemType.Attire:
                 string ownerInfo = string.Empty;
 
                 if (item.set == null)

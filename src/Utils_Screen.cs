@@ -46,7 +46,7 @@ public static partial class Utils {
 		public static IList< Resolution > orderedResolutions {
 			get {
 				var screenResolutions = UnityEngine.Screen.resolutions.ToList();
-				return screenResolutions.OrderBy( ResolutionOrdering ).ToList();
+				return screenResolutions.OrderBy( res => res, new ComparisonComparer< Resolution >( ResolutionOrdering ) ).ToList();
 			}
 		}
 
@@ -78,7 +78,7 @@ public static partial class Utils {
 			// Also add current screen res and build our result as an ordered list
 			if( isFullscreen == false && viableResolutions.Contains( Utils.Screen.currentResolution, Utils.Screen.resolutionEqualityComparer ) == false ) {
 				viableResolutions.Add( Utils.Screen.currentResolution );
-				viableResolutions = viableResolutions.OrderBy( ResolutionOrdering ).ToList();
+				viableResolutions = viableResolutions.OrderBy( res => res, new ComparisonComparer< Resolution >( ResolutionOrdering ) ).ToList();
 			}
 			return viableResolutions;
 		}
@@ -87,7 +87,7 @@ public static partial class Utils {
 			var nextScreenOptions = Utils.Screen.currentViableResolutions
 				.Where( res => ResolutionOrdering( res, resolution ) > 0 );
 
-			if( nextScreenOptions.Empty() ) {
+			if( !nextScreenOptions.Any() ) {
 				return null;
 			}
 			return nextScreenOptions.First();
@@ -97,7 +97,7 @@ public static partial class Utils {
 			var nextScreenOptions = Utils.Screen.currentViableResolutions
 				.Where( res => ResolutionOrdering( res, resolution ) < 0 );
 
-			if( nextScreenOptions.Empty() ) {
+			if( !nextScreenOptions.Any() ) {
 				return null;
 			}
 			return nextScreenOptions.Last();
@@ -120,7 +120,7 @@ public static partial class Utils {
 
 		private static EqualityComparer< Resolution > resolutionEqualityComparer {
 			get {
-				return new EqualityComparer< Resolution >( ResolutionEquality, ResolutionHashCode );
+				return EqualityComparer< Resolution >.Create( ResolutionEquality, ResolutionHashCode );
 			}
 		}
 

@@ -7,7 +7,6 @@ using GameViews;
 using GameViews.Globe;
 using Newtonsoft.Json;
 using UnityEngine;
-using Utils;
 
 using Constants = GameData.Constants;
 using JourneyWithTimeScale = GameData.Journeys.JourneyWithTimeScale;
@@ -240,7 +239,7 @@ namespace Game
 					var nextStorySection = journeyStorySectionsTold + 1;
 					// Customised routes ignore the per-day content times and all use the default
 					// story time.
-					var journeyNextStoryTime = routeIsCustomised ? Constants.kJourneyDefaultStoryTime : journey.TimeOfContentOnDay(nextStorySection);
+					var journeyNextStoryTime = routeIsCustomised ? GameData.Constants.kJourneyDefaultStoryTime : journey.TimeOfContentOnDay(nextStorySection);
 					var cityStoryTime = Utils.Time.zero;
 					if (journeyNextStoryTime < Utils.Time.zero)
 					{

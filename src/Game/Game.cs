@@ -3,13 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
-using Utils;
+using UserData = Utils.UserData;
 using U3D.Threading.Tasks;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using CustomAssertions;
 using Price = System.Decimal;
 using Parse;
 
@@ -25,9 +24,7 @@ namespace Game {
 	using GameData.Journeys;
 	using GameData.Multiplayer;
 	using GameData.Multiplayer.Parse;
-	using global::Game.Operations;
 	using Teltedor;
-	using U3D.Threading;
 	using U3D.Threading.Tasks;
 	using global::Game.Player;
 	using global::Game.Audio;
@@ -58,7 +55,7 @@ namespace Game {
 		public IPlayer			player					{ get { return _player; } }
 		public IVersionNumber	appVersion				{ get { return GameData.Static.appVersionNumber; } }
 
-		private HashSet< Pair<string, EventHandler<DynamicEvent.Args>> > 	_eventHandlers			= new HashSet<Pair<string, EventHandler<DynamicEvent.Args>>>();
+		private HashSet< Utils.Pair<string, EventHandler<DynamicEvent.Args>> > 	_eventHandlers			= new HashSet<Utils.Pair<string, EventHandler<DynamicEvent.Args>>>();
 		
 		private EventHandler<DynamicEvent.Args>								_gameSetupCompleteHandler;
 		private EventHandler<DynamicEvent.Args>								_playerArrivedAtCityHandler;
@@ -214,7 +211,7 @@ namespace Game {
 		private void Start() {
 			SetUpGameEvents();
 
-			if (Constants.kEnableMultiplayer && !Test.isRunningTests) { // the intiated login causes problems to tests beyond the 1st one
+			if (Constants.kEnableMultiplayer && !Utils.Test.isRunningTests) { // the intiated login causes problems to tests beyond the 1st one
 				multiplayerData.InitiateLogin();
 			}
 		}
@@ -301,7 +298,6 @@ namespace Game {
 				_parseSaveUploadTrigger = gameObject.AddComponent<ParseSaveUploadTrigger>();
 				// Disabled state and setup completion are passed on at creation, because events
 				// raised earlier were missed.
-				_parseSaveUploadTrigger.transform.SetParentKeepingLocalTransform(gameObject.transform);
 				if (_multiplayerUploadsDisabled)
 					_parseSaveUploadTrigger.DisableUploads();
 				if (isGameSetupComplete)
@@ -539,7 +535,7 @@ namespace Game {
 				var eventHandler = DynamicEvent.AddListener(saveEvent, (object source, DynamicEvent.Args data) => {
 					SaveEventFired();
 				});
-				_eventHandlers.Add(new Pair<string, EventHandler<DynamicEvent.Args>>(saveEvent, eventHandler));
+				_eventHandlers.Add(new Utils.Pair<string, EventHandler<DynamicEvent.Args>>(saveEvent, eventHandler));
 			}
 		}
 
@@ -605,7 +601,7 @@ namespace Game {
 		private static readonly Regex saveGamesRegex = new Regex("^" + kSaveRootLocation + "Save([0-9]+).bson$");
 
 		public void Save() {
-			if (Test.isRunningTests) return;
+			if (Utils.Test.isRunningTests) return;
 			
 			var timer = new Utils.Profiling.Timer();
 			if (!Constants.kSkipSave) {
@@ -654,7 +650,7 @@ namespace Game {
 		}
 
 		public bool Load() {
-			if (Test.isRunningTests) return false;
+			if (Utils.Test.isRunningTests) return false;
 			var location = latestSaveLocation;
 			var success = false;
 			if (location != null && UserData.Exists(location)) {

@@ -4,9 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Ink.Runtime;
-using Utils;
-using Utils.Store;
+using Store = Utils.Store;
+using static Utils.Store;
 using GameData;
 using GameData.Multiplayer;
 using GameData.Clues;
@@ -1805,7 +1804,7 @@ namespace Game
 			} else if (departureView.isShown == true) {
 				screenName = "Departure dialog";
 			} else if (marketAndLuggageView.isShown == true) {
-				if (marketAndLuggageView.mode == MarketAndLuggageView.Mode.Market) {
+				if (marketAndLuggageView.mode == MarketAndLuggageViewMode.MarketAndLuggage) {
 					screenName = "Market";
 				} else {
 					screenName = "Luggage";

@@ -6,9 +6,10 @@ using GameViews.Globe;
 using GameViews.Settings;
 using GameViews.Story;
 using UnityEngine;
-using UserInput;
+using UserInputConstants = Game.UserInput.Constants;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Game.UserInput;
 using Game.Player;
 
@@ -72,7 +73,7 @@ namespace Game
                 return targetObject != null ? targetObject.GetComponentWhichImplements<IMutableCity>() : null;
             }
         }
-        public Game.Player.IPlayer targetPlayer
+        public global::Game.Player.IPlayer targetPlayer
         {
             get
             {
@@ -226,32 +227,32 @@ namespace Game
 
             Reset();
 
-            _userHeldMouse_BeginHandler = DynamicEvent.AddListener(Constants.kEvent_UserHeldMouse_Begin, (object source, DynamicEvent.Args args) => {
+            _userHeldMouse_BeginHandler = DynamicEvent.AddListener(UserInputConstants.kEvent_UserHeldMouse_Begin, (object source, DynamicEvent.Args args) => {
                 HandleMouseHeldBeginEvent(args.data);
             });
 
-            _userHeldMouseHandler = DynamicEvent.AddListener(Constants.kEvent_UserHeldMouse, (object source, DynamicEvent.Args args) => {
+            _userHeldMouseHandler = DynamicEvent.AddListener(UserInputConstants.kEvent_UserHeldMouse, (object source, DynamicEvent.Args args) => {
                 HandleMouseHeldEvent(args.data);
             });
 
-            _userHeldMouse_EndHandler = DynamicEvent.AddListener(Constants.kEvent_UserHeldMouse_End, (object source, DynamicEvent.Args args) => {
+            _userHeldMouse_EndHandler = DynamicEvent.AddListener(UserInputConstants.kEvent_UserHeldMouse_End, (object source, DynamicEvent.Args args) => {
                 HandleMouseHeldEndEvent(args.data);
             });
-            _userScrolledMouseBeginHandler = DynamicEvent.AddListener(Constants.kEvent_UserScrolledMouse_Begin, (object source, DynamicEvent.Args args) => {
+            _userScrolledMouseBeginHandler = DynamicEvent.AddListener(UserInputConstants.kEvent_UserScrolledMouse_Begin, (object source, DynamicEvent.Args args) => {
                 HandleMouseZoomBeginEvent(args.data);
             });
 
-            _userScrolledMouseHandler = DynamicEvent.AddListener(Constants.kEvent_UserScrolledMouse, (object source, DynamicEvent.Args args) => {
+            _userScrolledMouseHandler = DynamicEvent.AddListener(UserInputConstants.kEvent_UserScrolledMouse, (object source, DynamicEvent.Args args) => {
                 HandleMouseZoomEvent(args.data);
             });
 
-            _userAltHeldMouseHandler = DynamicEvent.AddListener( Constants.kEvent_UserAltHeldMouse, (object source, DynamicEvent.Args args) => {
+            _userAltHeldMouseHandler = DynamicEvent.AddListener( UserInputConstants.kEvent_UserAltHeldMouse, (object source, DynamicEvent.Args args) => {
                 isRightMouseDown = true;
                 Vector2 mousePos = (Vector2)args.data["screenPos"];
                 OnRightMouseZoom(mousePos.y);
             });
 
-            _userAltHeldMouse_EndHandler = DynamicEvent.AddListener(Constants.kEvent_UserAltHeldMouse_End, (object source, DynamicEvent.Args args) => {
+            _userAltHeldMouse_EndHandler = DynamicEvent.AddListener(UserInputConstants.kEvent_UserAltHeldMouse_End, (object source, DynamicEvent.Args args) => {
                 isRightMouseDown = false;
                 if (!isMiddleMouseDown)
                 {
@@ -259,13 +260,13 @@ namespace Game
                 }
             });
 
-            _userScrollHeldMouseHandler = DynamicEvent.AddListener(Constants.kEvent_UserScrollHeldMouse, (object source, DynamicEvent.Args args) => {
+            _userScrollHeldMouseHandler = DynamicEvent.AddListener(UserInputConstants.kEvent_UserScrollHeldMouse, (object source, DynamicEvent.Args args) => {
                 isMiddleMouseDown = true;
                 Vector2 mousePos = (Vector2)args.data["screenPos"];
                 OnRightMouseZoom(mousePos.y);
             });
 
-            _userScrollHeldMouse_End = DynamicEvent.AddListener(Constants.kEvent_UserScrollHeldMouse_End, (object source, DynamicEvent.Args args) => {
+            _userScrollHeldMouse_End = DynamicEvent.AddListener(UserInputConstants.kEvent_UserScrollHeldMouse_End, (object source, DynamicEvent.Args args) => {
                 isMiddleMouseDown = false;
                 if (!isRightMouseDown)
                 {
@@ -299,15 +300,15 @@ namespace Game
 
         void OnDestroy()
         {
-            DynamicEvent.RemoveListener(Constants.kEvent_UserHeldMouse_Begin, _userHeldMouse_BeginHandler);
-            DynamicEvent.RemoveListener(Constants.kEvent_UserHeldMouse, _userHeldMouseHandler);
-            DynamicEvent.RemoveListener(Constants.kEvent_UserHeldMouse_End, _userHeldMouse_EndHandler);
-            DynamicEvent.RemoveListener(Constants.kEvent_UserScrolledMouse_Begin, _userScrolledMouseBeginHandler);
-            DynamicEvent.RemoveListener(Constants.kEvent_UserScrolledMouse, _userScrolledMouseHandler);
-            DynamicEvent.RemoveListener(Constants.kEvent_UserAltHeldMouse, _userAltHeldMouseHandler);
-            DynamicEvent.RemoveListener(Constants.kEvent_UserAltHeldMouse_End, _userAltHeldMouse_EndHandler);
-            DynamicEvent.RemoveListener(Constants.kEvent_UserScrollHeldMouse, _userScrollHeldMouseHandler);
-            DynamicEvent.RemoveListener(Constants.kEvent_UserScrollHeldMouse_End, _userScrollHeldMouse_End);
+            DynamicEvent.RemoveListener(UserInputConstants.kEvent_UserHeldMouse_Begin, _userHeldMouse_BeginHandler);
+            DynamicEvent.RemoveListener(UserInputConstants.kEvent_UserHeldMouse, _userHeldMouseHandler);
+            DynamicEvent.RemoveListener(UserInputConstants.kEvent_UserHeldMouse_End, _userHeldMouse_EndHandler);
+            DynamicEvent.RemoveListener(UserInputConstants.kEvent_UserScrolledMouse_Begin, _userScrolledMouseBeginHandler);
+            DynamicEvent.RemoveListener(UserInputConstants.kEvent_UserScrolledMouse, _userScrolledMouseHandler);
+            DynamicEvent.RemoveListener(UserInputConstants.kEvent_UserAltHeldMouse, _userAltHeldMouseHandler);
+            DynamicEvent.RemoveListener(UserInputConstants.kEvent_UserAltHeldMouse_End, _userAltHeldMouse_EndHandler);
+            DynamicEvent.RemoveListener(UserInputConstants.kEvent_UserScrollHeldMouse, _userScrollHeldMouseHandler);
+            DynamicEvent.RemoveListener(UserInputConstants.kEvent_UserScrollHeldMouse_End, _userScrollHeldMouse_End);
             DynamicEvent.RemoveListener("Zoom", _uiZoomButton_ClickedHandler);
         }
 
@@ -973,7 +974,7 @@ namespace Game
                     if (Input.GetKeyDown(KeyCode.Return) || 
                         Input.GetKeyDown(KeyCode.KeypadEnter))
                     {
-                        Game.Static.game.globeControls.FocusOnPlayer();
+                        global::Game.Static.game.globeControls.FocusOnPlayer();
                     }
                 }
 

@@ -7,7 +7,6 @@ using GameViews.Globe;
 
 using System.Collections.Generic;
 using System.Linq;
-using Framework;
 
 using Player = Game.Player.Player;
 

@@ -5,7 +5,6 @@ using GameViews.Globe;
 
 using System.Collections.Generic;
 using System.Linq;
-using Framework;
 
 namespace Game
 {

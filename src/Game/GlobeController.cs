@@ -12,14 +12,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 
-using Framework;
 
 using GameData.Multiplayer;
 
-using GameObjectExtensions = GameData.GameObjectExtensions;
-using ICity = GameResources.MapData.ICity;
 using StaticViews = GameViews.Static;
-using TransformExtensions = GameData.TransformExtensions;
 
 namespace Game
 {

@@ -98,7 +98,7 @@ namespace Game
 						// Handlers assume each event's data dictionary carries the listed keys.
 						var city = (ICityInfo)data ["city"];
 						var clockTime = (Utils.Time)data ["time"];
-						string timeInWords = TextGen.Calendar.TimeInWordsForHours((int)clockTime.hoursPart.hours);
+						string timeInWords = TextGen.Calendar.TimeInWordsForHours((int)clockTime.hoursPart.hours, 0);
 
 						// About half of arrivals omit the time, which varies the wording of the
 						// log.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Utils;
 using GameResources.MapData;
 using GameViews.Globe;
 using Game.Player;

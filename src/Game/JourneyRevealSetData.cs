@@ -142,7 +142,7 @@ namespace Game
 			}
 
 			//Finally, we reorder the journeys so we always reveal the leftmost ones first:
-			retVal = retVal.ToList().OrderBy(journeySetData => journeySetData, (JourneyRevealSetData lhs, JourneyRevealSetData rhs) => 
+			retVal = retVal.ToList().OrderBy(journeySetData => journeySetData, new Utils.ComparisonComparer<JourneyRevealSetData>((JourneyRevealSetData lhs, JourneyRevealSetData rhs) => 
 				{
 					// Sets are ordered west to east by start city. On a tie, the set with the
 					// larger total surface distance comes first, because rhs minus lhs gives a
@@ -158,7 +158,7 @@ namespace Game
 					float rhsSurfaceDistance = rhs.journeysToReveal.Sum (journeyInfo => journeyInfo.surfaceDistance);
 					float surfaceDistanceDiff = rhsSurfaceDistance - lhsSurfaceDistance;
 					return (int)Mathf.Sign (surfaceDistanceDiff);
-				}).ToList();
+				})).ToList();
 
 			return retVal;
 		}

@@ -1,7 +1,8 @@
 using Parse;
 using System;
 using System.Linq;
-using Utils;
+using UserData = Utils.UserData;
+using JSON = Utils.JSON;
 using Newtonsoft.Json.Linq;
 
 namespace GameData

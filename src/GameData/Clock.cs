@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using Utils;
+using Maths = Utils.Maths;
+using Save = Utils.Save;
 using Time = Utils.Time;
 
 namespace GameData

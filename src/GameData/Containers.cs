@@ -1,5 +1,4 @@
 using System;
-using Utils;
 using UnityEngine;
 using Game.Player;
 

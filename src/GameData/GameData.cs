@@ -1,12 +1,7 @@
-using GameResources.Asset;
-using GameResources.Conversations;
 using GameResources.Facts;
 using GameResources.Items;
 using GameResources.MapData;
-using GameResources.Newspapers;
-using GameResources.Other;
 using Game.Player;
-using GameResources.SubTextKeys;
 using GameData.Journeys;
 using GameData.Multiplayer;
 using Game;
@@ -215,18 +210,18 @@ namespace GameData
             DontDestroyOnLoad(gameObject);
 	        GameData._instance.Target = this;
 
-			_clock          = GetComponentWhichImplements<IMutableClock>();
-			_money          = GetComponentWhichImplements<IMutableMoney>();
-			_markets        = GetComponentWhichImplements<IMarkets>();
-			_cities         = GetComponentWhichImplements<ICities>();
+			_clock          = this.GetComponentWhichImplements<IMutableClock>();
+			_money          = this.GetComponentWhichImplements<IMutableMoney>();
+			_markets        = this.GetComponentWhichImplements<IMarkets>();
+			_cities         = this.GetComponentWhichImplements<ICities>();
             _journeys       = GetComponent<IJourneyData>();
             _items          = GetComponent<Items>();
-            _random         = GetComponentWhichImplements<IGameRandom>();
+            _random         = this.GetComponentWhichImplements<IGameRandom>();
             // Multiplayer and Resources are looked up as children by name; if either child is
             // missing the next lookup on it fails.
             var multiplayer = gameObject.FindChildWithName("Multiplayer");
-            _clueGeneration = GetComponentWhichImplements<IClueGeneration>();
-            _appVersionNumber = GetComponentWhichImplements<IVersionNumber>();
+            _clueGeneration = this.GetComponentWhichImplements<IClueGeneration>();
+            _appVersionNumber = this.GetComponentWhichImplements<IVersionNumber>();
             _multiplayerData = multiplayer.GetComponentWhichImplements<IMultiplayerData>();
 
 	        var resources = gameObject.FindChildWithName("Resources");

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using Utils;
+using Maths = Utils.Maths;
+using UserData = Utils.UserData;
+using JSON = Utils.JSON;
 
 namespace GameData {
     /// <summary>

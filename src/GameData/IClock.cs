@@ -1,4 +1,3 @@
-using Utils;
 using UnityEngine;
 using GameResources;
 using GameData.Journeys;

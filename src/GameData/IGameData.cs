@@ -1,5 +1,5 @@
 using Game.Conversation;
-using GameData.Constants;
+using Weekday = GameData.Constants.Weekday;
 using GameData.Journeys;
 using GameData.Multiplayer;
 using GameResources;

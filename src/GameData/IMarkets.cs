@@ -2,7 +2,6 @@ using U3D.Threading.Tasks;
 using Game.Player;
 using GameResources.Items;
 using GameResources.MapData;
-using Utils;
 using System.Collections.ObjectModel;
 
 namespace GameData

@@ -2,7 +2,6 @@ using GameData.Journeys;
 using GameResources.Items;
 using GameResources.MapData;
 using UnityEngine;
-using Utils;
 using System;
 
 namespace GameData

@@ -1,5 +1,5 @@
-using Utils;
-using Utils.Save;
+using Time = Utils.Time;
+using static Utils.Save;
 
 namespace GameData {
 

@@ -4,7 +4,6 @@ using GameResources.MapData;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UnityEngine;
-using Utils;
 
 namespace GameData
 {
@@ -109,7 +108,7 @@ namespace GameData
             foreach (MarketItem marketItem in this._items)
             {
                 IItem item = marketItem.item;
-                bool playerHasItem = (item.uniqueItem || item.type == ItemType.Goods) 
+                bool playerHasItem = (item.uniqueItem || item.type == ItemType.Trading) 
                     && player.CarriedQuantityOfItem(item) > 0;
 
                 bool playerHasBoughtInThisCity = player.HaveBoughtItemInCurrentCity(item);

@@ -1,14 +1,12 @@
 using Game.Player;
 using GameResources.Items;
 using GameResources.MapData;
-using GameResources.Settings;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System;
 using System.Linq;
 using U3D.Threading.Tasks;
 using UnityEngine;
-using Utils;
 
 namespace GameData {
     /// <summary>

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Parse;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using Utils;
 using GameData.Journeys;
 using GameViews;
 using GameResources.MapData;
@@ -51,7 +50,7 @@ namespace GameData
 
 					var clockTime = gameData.clock.currentTime;
 					int clockMinutes = (int) clockTime.minutes;
-					int gameSeed = GameData.Static.random.seedIndex;
+					int gameSeed = global::GameData.Static.random.seedIndex;
 					// The server receives the local clock minutes and random seed along with the
 					// limits and the accepted version range of 3 to 5.
 					var cloudFunctionparams = new Dictionary<string, object>

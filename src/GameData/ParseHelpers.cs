@@ -1,6 +1,5 @@
 using Parse;
 using System.Threading.Tasks;
-using Utils;
 
 namespace GameData
 {

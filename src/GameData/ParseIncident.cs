@@ -1,5 +1,5 @@
 using Parse;
-using Utils;
+using Maths = Utils.Maths;
 using UnityEngine;
 
 namespace GameData

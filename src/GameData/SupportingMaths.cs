@@ -1,4 +1,4 @@
-using Utils;
+using Maths = Utils.Maths;
 
 
 namespace GameData

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using GameResources.MapData;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using Utils;
+using JSON = Utils.JSON;
 using Random = UnityEngine.Random;
 
 namespace GameResources {

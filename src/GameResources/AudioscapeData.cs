@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using Utils;
+using JSON = Utils.JSON;
 
 namespace GameResources { 
 	public class AudioscapeData : MonoBehaviour, IAudioscapeData {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using Utils;
+using Resource = Utils.Resource;
 using Time = Utils.Time;
 
 namespace GameResources { 

@@ -4,7 +4,6 @@ using U3D.Threading.Tasks;
 using GameResources.Conversation;
 using GameResources.Items;
 using GameResources.MapData;
-using Utils;
 using GameResources.Facts;
 
 namespace GameResources

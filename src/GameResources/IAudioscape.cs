@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 using Time = Utils.Time;
 
 namespace GameResources

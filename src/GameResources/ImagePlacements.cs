@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utils;
 using System.Collections.Generic;
 
 namespace GameResources
@@ -14,8 +13,8 @@ namespace GameResources
 
 		void Awake ()
 		{
-			_landmarkPlacements = Utils.ResourceX.LoadAll<LandmarkImageData>("Landmark Placements");
-			_transportPlacements = Utils.ResourceX.LoadAll<TransportImageData>("Transport Placements");
+			_landmarkPlacements = Utils.Resource.LoadAll<LandmarkImageData>("Landmark Placements");
+			_transportPlacements = Utils.Resource.LoadAll<TransportImageData>("Transport Placements");
 		}
 
 

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Game;
 using Game.Player;
 using GameData;
-using Utils;
 using Time = Utils.Time;
 using Constants = GameData.Constants;
 
@@ -17,7 +16,7 @@ public class ClockUpdater : MonoBehaviour {
 	public Text weekdayText;
 	public Text moneyText;
 
-	public UnityEngine.Time clockButtonPressedSkipTime;
+	public Utils.Time clockButtonPressedSkipTime;
 
 	public TimeFastForwardShowHideController timeExpander;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using GameData;
 using Game.Player;
-using Utils;
 
 
 namespace GameViews {

@@ -1,6 +1,3 @@
-namespace GameViews
-{
-	using GameViews;
 	using GameViews.BottomNav;
 	using GameViews.CameraControls;
 	using GameViews.Cloud;
@@ -19,7 +16,9 @@ namespace GameViews
 	using GameViews.Story;
 	using GameViews.Tooltip;
 	using GameViews.UIBackground;
-	using Utils.Debug.Views;
+	using static Utils.Debug.Views;
+namespace GameViews
+{
 
 	/// <summary>
 	/// Access point for every screen; controllers reach views through this rather than directly.

@@ -1,6 +1,4 @@
-using GameMultiplayer;
 using GameResources.MapData;
-using Metrics;
 using UnityEngine;
 
 namespace GameViews

@@ -4,7 +4,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using Utils;
 using Newtonsoft.Json.Linq;
 
 namespace Teltedor

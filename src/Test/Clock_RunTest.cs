@@ -7,7 +7,6 @@ using GameData;
 using Game;
 using GameViews;
 using Game.UI;
-using Utils;
 
 namespace Test {
 

@@ -1,6 +1,6 @@
 using Game.Audio;
 using UnityEngine;
-using Utils;
+using Maths = Utils.Maths;
 
 namespace Game.Audio
 {

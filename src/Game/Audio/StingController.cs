@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using Utils;
 using GameResources.MapData;
 using GameResources;
 using Game.Player;

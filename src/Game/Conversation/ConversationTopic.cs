@@ -112,7 +112,7 @@ namespace Game.Conversation
             {
                 // A City topic's subject is the key into the map's city table.
                 return categoryType == CategoryType.City
-                    ? Static.mapData.cities[subject]
+                    ? GameResources.Static.mapData.cities[subject]
                     : null;
             }
         }

@@ -8,7 +8,6 @@ using GameData;
 using GameResources.Items;
 using Newtonsoft.Json; // JsonProperty
 using UnityEngine; // Debug
-using Utils;
 
 namespace Game.Luggage
 {

@@ -3,7 +3,7 @@ using Game.Conversation;
 using Game.Luggage;
 using GameData;
 using GameData.Clues;
-using GameData.Constants;
+using Weekday = GameData.Constants.Weekday;
 using GameData.Journeys;
 using GameData.Multiplayer;
 using GameResources;

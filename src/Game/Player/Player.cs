@@ -18,10 +18,8 @@ using Game.Luggage;
 using GameViews;
 using GameViews.Globe;
 using Teltedor;
-using InkyContent;
 using Parse;
 using Newtonsoft.Json.Linq;
-using Utils;
 using static Utils.Save;
 using Convert = Utils.Convert;
 using Object = Utils.Object;
@@ -61,7 +59,7 @@ namespace Game.Player {
 		
 		PlayerState _state;
 	
-		IList<Pair<string, System.EventHandler<DynamicEvent.Args>>> _eventHandlers = new List<Pair<string, System.EventHandler<DynamicEvent.Args>>> ();
+		IList<Utils.Pair<string, System.EventHandler<DynamicEvent.Args>>> _eventHandlers = new List<Utils.Pair<string, System.EventHandler<DynamicEvent.Args>>> ();
 	
 		List<GameResources.MapData.ICityInfo> _visitedCities;
 	
@@ -371,7 +369,7 @@ namespace Game.Player {
 				EventHandler<DynamicEvent.Args> eventHandler = DynamicEvent.AddListener(eventName, delegate(object source, DynamicEvent.Args args) {
 					GameEventCausedIncident(args);
 				});
-				_eventHandlers.Add (new Pair<string, EventHandler<DynamicEvent.Args>> (eventName, eventHandler));
+				_eventHandlers.Add (new Utils.Pair<string, EventHandler<DynamicEvent.Args>> (eventName, eventHandler));
 			}
 		}
 		
@@ -2080,7 +2078,7 @@ namespace Game.Player {
 		
 		public ICollection<GameResources.Items.IItem> ItemsWorthSellingIn(GameResources.MapData.ICityInfo city, GenerousCriteria generousCriteria) {
 			List<GameResources.Items.IItem> items = new List<GameResources.Items.IItem>();
-			IMarketData marketData = gameData.markets;
+			IMarkets marketData = gameData.markets;
 			foreach (GameResources.Items.IItem item in gameData.resources.itemData.items.Values) {
 				int carriedQuantity = CarriedQuantityOfItem(item);
 				if (carriedQuantity > 0) {
@@ -2213,16 +2211,16 @@ namespace Game.Player {
 			if (!clues.IsNullOrEmpty()) {
 				List<Clue> list = clues.CopyShallow();
 				
-				// Generic clues sort first. The rest sort by clue type. A shallow copy is sorted,
+				// Story clues sort first. The rest sort by clue type. A shallow copy is sorted,
 				// so the stored order is untouched.
 				list.Sort(delegate(Clue clue1, Clue clue2) {
 					if (clue1.clueType == clue2.clueType) {
 						return 0;
 					}
-					else if (clue1.clueType == ClueType.Generic) {
+					else if (clue1.clueType == Clue.ClueType.Story) {
 						return -1;
 					}
-					else if (clue2.clueType == ClueType.Generic) {
+					else if (clue2.clueType == Clue.ClueType.Story) {
 						return 1;
 					}
 					return clue1.clueType.CompareTo(clue2.clueType);
@@ -2383,7 +2381,7 @@ namespace Game.Player {
 			GameResources.Items.IItemSet itemSet = item.set;
 			// Fires when the first copy of a wardrobe item arrives, once per set, and only while
 			// the set has any power.
-			if (item.type == ItemType.Wardrobe && CarriedQuantityOfItem(item) == 1 && !_foggNotedGainOfItemSet.Contains(itemSet) && gameData.items.AvailablePowerOfItemSet(itemSet) >= 1) {
+			if (item.type == ItemType.Attire && CarriedQuantityOfItem(item) == 1 && !_foggNotedGainOfItemSet.Contains(itemSet) && gameData.items.AvailablePowerOfItemSet(itemSet) >= 1) {
 				_foggNotedGainOfItemSet.Add(itemSet);
 				string completedSetText = TextGen.DescribeCompletedWardrobeSet(itemSet);
 				DynamicEvent.Raise("AddFoggSpeechBubbleToQueue", new Dictionary<string, object>() { { "string", completedSetText } });
@@ -2396,7 +2394,7 @@ namespace Game.Player {
 				GameResources.Items.IItem candidateItem = marketItem.item;
 				// Recommends a wardrobe item when buying it would complete a set, and the player
 				// lacks it but holds all the other pieces.
-				if (candidateItem.type == ItemType.Wardrobe && CarriedQuantityOfItem(candidateItem) == 0 && candidateItem.set != null && HeldItemsInItemSet(candidateItem.set).Count + 1 == candidateItem.set.items.Count) {
+				if (candidateItem.type == ItemType.Attire && CarriedQuantityOfItem(candidateItem) == 0 && candidateItem.set != null && HeldItemsInItemSet(candidateItem.set).Count + 1 == candidateItem.set.items.Count) {
 					text = TextGen.FoggAdvisesCompletingOfSetByBuying(candidateItem);
 					break;
 				}
@@ -2466,7 +2464,7 @@ namespace Game.Player {
 		}
 		
 		public IList<BribeChoice> BribeChoicesForJourney(GameResources.MapData.IJourneyInfo journey) {
-			IGameData gameData = this.gameData;
+			IGameData gameData = Player.gameData;
 			int daysUntilNextSailing = DaysUntilNextSailingOf(journey);
 			List<BribeChoice> bribes = new List<BribeChoice>();
 			// Offers one-day and two-day bribes. A bribe that would bring the departure to today

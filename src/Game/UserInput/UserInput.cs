@@ -316,7 +316,7 @@ namespace Game.UserInput {
             }
             else {
                 // A missing name leaves the button always Up rather than throwing.
-                DebugUtils.Assert(false, string.Format("No name set for mouse button #{0}!", mouseButtonIndex));
+                Utils.Assert(false, string.Format("No name set for mouse button #{0}!", mouseButtonIndex));
             }
 
             return ButtonState.Up;

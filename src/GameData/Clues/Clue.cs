@@ -5,7 +5,6 @@ using GameResources.Items;
 using GameResources.MapData;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using Utils;
 
 
 using ClueContextType = GameData.Clues.Clue.ClueContextType;
@@ -646,7 +645,7 @@ namespace GameData.Clues {
                     // The option is chosen by the price gap in pence, scaled against a thousand
                     // pounds, so a larger premium picks a later, stronger phrase rather than a
                     // seeded one.
-                    string priceStatement = TextGen.Lists.PickFromList<string>(options, 
+                    string priceStatement = TextGen.Lists.PickFromList(options, 
                                                                                (int)(gameData.markets.SalePriceOfItemInCity(item, valuableCity) - gameData.markets.SalePriceOfItemInCity(item, city)).pence,
                                                                                1000 * MoneyValue.pencePerPound);
 
@@ -673,7 +672,7 @@ namespace GameData.Clues {
                     "a King's ransom",
                     "fantastic amounts"
                 };
-                    string well = TextGen.Lists.PickFromList<string>(wellOptions,
+                    string well = TextGen.Lists.PickFromList(wellOptions,
                                                                      (int)(gameData.markets.SalePriceOfItemInCity(item, valuableCity) - gameData.markets.SalePriceOfItemInCity(item, city)).pence,
                                                                      1000 * MoneyValue.pencePerPound);
 

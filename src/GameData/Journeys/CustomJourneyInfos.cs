@@ -1,5 +1,4 @@
 using Game.Player;
-using GameResources.Conversations;
 using GameResources.MapData;
 using System.Collections.Generic;
 using UnityEngine;

@@ -22,7 +22,7 @@ namespace GameData.Journeys
             {
                 _interCityRoute.AddRoutePoint(point);
             }
-            _interCityRoute.CompleteRoute(endCity);
+            _interCityRoute.CompleteRoute(endCity, true);
         }
 
         public static IJourneyInfo CreateFullyCustomJourney(ICityInfo startCity, ICityInfo endCity, IList<Vector2> routePoints)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using GameResources.MapData;
 using GameViews.Globe;
-using Utils;
 
 namespace GameData.Journeys {
 

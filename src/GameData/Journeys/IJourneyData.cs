@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using GameData.Constants;
+using Weekday = GameData.Constants.Weekday;
 using GameResources.Items;
 using GameResources.MapData;
-using Utils;
+using Time = Utils.Time;
 
 namespace GameData.Journeys {
 	/// <summary>

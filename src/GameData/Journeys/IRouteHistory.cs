@@ -1,6 +1,5 @@
 using GameResources.MapData;
 using System.Collections.ObjectModel;
-using Utils;
 using System.Collections.Generic;
 using UnityEngine;
 using Time = Utils.Time;

@@ -117,7 +117,7 @@ namespace GameData.Journeys
 			var firstWeekdayPointAfter = weekdaysInOrderAfterDepartTime.First();
 			// Resolved relative to the current day, not startDay, to turn the weekday back into a
 			// day number.
-			int firstSailingPointAfterDayNumber = gameData.DayNumberForRelativeWeekday(currentDay, firstWeekdayPointAfter);
+			int firstSailingPointAfterDayNumber = gameData.DayNumberForRelativeWeekday(currentDay, firstWeekdayPointAfter, 0);
 			var result = Utils.Time.ForDays(firstSailingPointAfterDayNumber) + journey.info.departureTime;
 			return result;
 		}

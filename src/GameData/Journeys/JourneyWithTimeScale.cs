@@ -4,7 +4,7 @@ using System.Linq;
 using GameResources.MapData;
 using Newtonsoft.Json;
 using UnityEngine;
-using Utils;
+using Maths = Utils.Maths;
 using Convert = Utils.Convert;
 using Time = Utils.Time;
 
@@ -614,7 +614,7 @@ namespace GameData.Journeys
 			// B) user changed surface routes.
 			
 			// Step 1 - did more data files with filled out routes save this way, make sure we find the route
-			IList<Pair<string, float>> sectionProgressPerDistanceScalarList = new List<Pair<string, float>>();
+			IList<Utils.Pair<string, float>> sectionProgressPerDistanceScalarList = new List<Utils.Pair<string, float>>();
 			//Load Timing Data
 			IList<object> timedRouteSectionList = (IList<object>) journeyParseData["timedRouteSections"];
 			foreach (object timedRouteSection in timedRouteSectionList)
@@ -626,7 +626,7 @@ namespace GameData.Journeys
 				IDictionary<string, object> routeSectionForSaveDictionary = (IDictionary<string,object>) timedRouteSectionDictionary["routeSectionForSave"];
 				string routeName = (string) routeSectionForSaveDictionary["name"];
 				
-				sectionProgressPerDistanceScalarList.Add(new Pair<string, float>(routeName, progressPerDistanceScalar));
+				sectionProgressPerDistanceScalarList.Add(new Utils.Pair<string, float>(routeName, progressPerDistanceScalar));
 			}
 			
 			//Load the time progress data for the whole route

@@ -3,8 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Shared;
-using Utils;
+using Maths = Utils.Maths;
 using UnityEngine;
 
 using GameResources.MapData;

@@ -1,4 +1,3 @@
-using Utils;
 using UnityEngine;
 using Parse;
 using Time = Utils.Time;

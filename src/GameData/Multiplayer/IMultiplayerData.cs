@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Parse;
-using Utils;
 
 namespace GameData.Multiplayer
 {

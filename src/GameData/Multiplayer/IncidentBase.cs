@@ -69,7 +69,7 @@ namespace GameData.Multiplayer
 		/// </summary>
 		public IncidentPriority incidentPriority {
 			get { return highPriorityEvents.Contains( gameEvent ) 
-				? IncidentPriority.High : IncidentPriority.Regular; }
+				? IncidentPriority.High : IncidentPriority.Low; }
 		}
 
 	}

@@ -6,7 +6,6 @@ using System.Linq;
 using Parse;
 using GameData.Multiplayer.Parse;
 using GameResources;
-using Utils.Serialization;
 
 
 namespace GameData.Multiplayer {
@@ -36,7 +35,7 @@ namespace GameData.Multiplayer {
 
 		public void Awake(){
 			// initialize the parse data provider
-			_parseDataProvider = gameObject.AddComponent<GameData.Multiplayer.Parse.MultiplayerDataProvider>();
+			_parseDataProvider = gameObject.AddComponent<global::GameData.Multiplayer.Parse.MultiplayerDataProvider>();
 			Reset();			
 		}
 

@@ -1,7 +1,7 @@
 namespace GameResources.Conversation
 {
     using System.Collections.ObjectModel;
-    using GameResources.MapData;
+    using global::GameResources.MapData;
 
     /// <summary>
     /// A person Fogg can talk to, with the journeys, days and variable that decide whether they can

@@ -2,7 +2,6 @@ namespace GameResources.Conversation
 {
 	using System.Collections.ObjectModel;
 	using U3D.Threading.Tasks;
-	using Utils;
 
 	/// <summary>
 	/// Cast list for conversations, loaded asynchronously; check hasFinishedLoading or await
@@ -16,7 +15,7 @@ namespace GameResources.Conversation
 		/// <summary>
 		/// Keyed by cast member name, the same key GetCastMember takes.
 		/// </summary>
-		ReadOnlyDictionary<string, ICastMember> castMembers { get; }
+		Utils.ReadOnlyDictionary<string, ICastMember> castMembers { get; }
 		ICastMember GetCastMember(string name);
 
 	}

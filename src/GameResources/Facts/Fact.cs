@@ -1,8 +1,8 @@
 using GameResources.MapData;
 using System.Collections.Generic;
+using System.Linq;
 using System;
 using GameData.Clues;
-using Utils;
 
 namespace GameResources.Facts
 {

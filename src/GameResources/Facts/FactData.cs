@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using GameResources.MapData;
-using Utils;
 using Newtonsoft.Json.Linq;
 using U3D.Threading.Tasks;
 using GameData.Clues;

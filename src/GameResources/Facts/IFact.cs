@@ -1,7 +1,7 @@
 namespace GameResources.Facts
 {
     using System.Collections.Generic;
-    using GameResources.MapData;
+    using global::GameResources.MapData;
     using GameData.Clues;
     
     /// <summary>

@@ -1,7 +1,7 @@
 namespace GameResources.Facts
 {
     using System.Collections.Generic;
-    using GameResources.MapData;
+    using global::GameResources.MapData;
     using U3D.Threading.Tasks;
     using GameData.Clues;
 

@@ -2,7 +2,7 @@ namespace GameResources.Items
 {
     using System.Collections.ObjectModel;
     using GameData;
-    using GameResources.MapData;
+    using global::GameResources.MapData;
     using UnityEngine;
 
     /// <summary>

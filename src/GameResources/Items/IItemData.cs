@@ -1,12 +1,11 @@
 namespace GameResources.Items
 {
-    using Utils;
 
     /// <summary>
     /// All items and item sets, each keyed by name.
     /// </summary>
     public interface IItemData {
-		ReadOnlyDictionary<string, IItem> items { get; }
-		ReadOnlyDictionary<string, IItemSet> itemSets { get; }
+		Utils.ReadOnlyDictionary<string, IItem> items { get; }
+		Utils.ReadOnlyDictionary<string, IItemSet> itemSets { get; }
     }
 }

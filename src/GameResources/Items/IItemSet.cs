@@ -1,7 +1,7 @@
 namespace GameResources.Items
 {
     using System.Collections.ObjectModel;
-    using GameResources.MapData;
+    using global::GameResources.MapData;
     using UnityEngine;
 
     /// <summary>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UnityEngine;
 using GameResources.MapData;
-using Utils;
 using Resource = UnityEngine.Resources;
 
 namespace GameResources.Items

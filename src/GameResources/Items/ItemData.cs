@@ -6,12 +6,10 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using GameData;
 using GameResources.MapData;
-using Utils;
 using U3D.Threading.Tasks;
 using Resources = UnityEngine.Resources;
-using LoadTaskUtils = U3D.Threading.LoadTaskUtils;
 using StringUtils = Utils.StringUtils;
-using Timer = Utils.Profiling.Timer;
+using ProfilingTimer = Utils.Profiling.Timer;
 
 namespace GameResources.Items
 {
@@ -41,19 +39,19 @@ namespace GameResources.Items
 			set { _mapData.Result = value; }
 		}
 
-		public ReadOnlyDictionary<string, IItem> items
+		public Utils.ReadOnlyDictionary<string, IItem> items
 		{
 			get { return _items.AsReadOnly (); }
 		}
 
-		public ReadOnlyDictionary<string, IItemSet> itemSets
+		public Utils.ReadOnlyDictionary<string, IItemSet> itemSets
 		{
 			get { return _itemSets.AsReadOnly (); }
 		}
 
 		public void Awake ()
 		{
-			var timer = new Timer ();
+			var timer = new ProfilingTimer ();
 
 			var contentsFileText = Resources.Load<TextAsset> (kItemDataResourceLocation).text;
 			var itemsDataJSON = Utils.JSON.Deserialise (contentsFileText);

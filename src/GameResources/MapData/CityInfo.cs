@@ -4,7 +4,6 @@ using System.Linq;
 using GameData;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using Utils;
 
 namespace GameResources.MapData {
     /// <summary>

@@ -1,9 +1,7 @@
 namespace GameResources.MapData
 {
     using UnityEngine;
-    using Utils;
 	using System.Collections.ObjectModel;
-	using GameResources.MapData.Impl;
 
     /// <summary>
     /// Static data for one city: story knots, facilities, position and outbound journeys.
@@ -50,7 +48,7 @@ namespace GameResources.MapData
         /// <summary>
         /// Several journeys can link the same pair of cities, so each destination maps to a list.
         /// </summary>
-        ReadOnlyDictionary<ICityInfo, ReadOnlyCollection<IJourneyInfo>> journeysByDestinationCity { get; }
+        Utils.ReadOnlyDictionary<ICityInfo, ReadOnlyCollection<IJourneyInfo>> journeysByDestinationCity { get; }
         /// <summary>
         /// Returns a single journey where GetOutboundJourneysTo returns all of them.
         /// </summary>

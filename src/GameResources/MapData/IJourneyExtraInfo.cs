@@ -2,7 +2,7 @@ namespace GameResources.MapData
 {
     using System.Collections.ObjectModel;
     using GameData;
-    using Utils;
+    using Time = Utils.Time;
 
     /// <summary>
     /// Per-journey figures: route, timing, cost, luggage and transport classification.

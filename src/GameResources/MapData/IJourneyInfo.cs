@@ -3,10 +3,8 @@ namespace GameResources.MapData
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using GameData;
-    using GameData.ActionLog.Dependent;
-    using GameResources.MapData.Impl;
     using UnityEngine;
-    using Utils;
+    using Time = Utils.Time;
     
     /// <summary>
     /// A journey between two cities: route geometry, timing, story hooks, unlock variables and

@@ -3,7 +3,6 @@ namespace GameResources.MapData
     using System.Collections.ObjectModel;
     using U3D.Threading.Tasks;
     using UnityEngine;
-    using Utils;
 
     /// <summary>
     /// World map: cities, journeys and transport lookup tables, loaded asynchronously; wait on
@@ -18,13 +17,13 @@ namespace GameResources.MapData
 		/// These three tables map each category, medium or size to the transport types belonging to
 		/// it.
 		/// </summary>
-		ReadOnlyDictionary<string, ReadOnlyCollection<string>> transportCategories { get; }
-		ReadOnlyDictionary<string, ReadOnlyCollection<string>> transportMediums { get; }
-		ReadOnlyDictionary<string, ReadOnlyCollection<string>> transportSizes { get; } 
+		Utils.ReadOnlyDictionary<string, ReadOnlyCollection<string>> transportCategories { get; }
+		Utils.ReadOnlyDictionary<string, ReadOnlyCollection<string>> transportMediums { get; }
+		Utils.ReadOnlyDictionary<string, ReadOnlyCollection<string>> transportSizes { get; } 
 
-		ReadOnlyDictionary<string, IJourneyTypeInfo> journeyTypes { get; }
-		ReadOnlyDictionary<string, ICityInfo> cities { get; }
-        ReadOnlyDictionary<string, IJourneyInfo> journeys { get; }
+		Utils.ReadOnlyDictionary<string, IJourneyTypeInfo> journeyTypes { get; }
+		Utils.ReadOnlyDictionary<string, ICityInfo> cities { get; }
+        Utils.ReadOnlyDictionary<string, IJourneyInfo> journeys { get; }
 		/// <summary>
 		/// Same journeys as the journeys dictionary, as an ordered list.
 		/// </summary>
@@ -33,7 +32,7 @@ namespace GameResources.MapData
 		/// <summary>
 		/// Journeys grouped by their journeySet name.
 		/// </summary>
-		ReadOnlyDictionary<string, ReadOnlyCollection<IJourneyInfo>> journeysForJourneySets { get; } 
+		Utils.ReadOnlyDictionary<string, ReadOnlyCollection<IJourneyInfo>> journeysForJourneySets { get; } 
 
 		/// <summary>
 		/// Looks up the journey type whose condition string matches.

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using GameData;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using Utils;
 using Time = Utils.Time;
 
 namespace GameResources.MapData {
@@ -200,7 +199,7 @@ namespace GameResources.MapData {
                 // The key is built from the set name, so all journeys in one set share the same
                 // hour, and that hour stays the same from call to call. The int cast truncates, so
                 // the top hour is only reached when the tweak is 1.
-                int hours = (int)Mathf.Lerp(defaultPostHour, defaultPreHour, Static.random.TweakValueForString(key));
+                int hours = (int)Mathf.Lerp(defaultPostHour, defaultPreHour, GameData.Static.random.TweakValueForString(key));
                 return Time.ForHours(hours);
             }
         }

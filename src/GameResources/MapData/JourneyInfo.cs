@@ -268,7 +268,7 @@ namespace GameResources.MapData {
 				}
 			}
 
-			return Constants.kJourneyDefaultStoryTime;
+			return GameData.Constants.kJourneyDefaultStoryTime;
 		}
 		/// <summary>
 		/// Via cities are checked before the destination, so a via city scheduled on the last day

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using UnityEngine;
-using Utils;
-using Utils.Profiling;
+using Approx = Utils.Approx;
 
 
 namespace GameResources.MapData {
@@ -177,7 +176,7 @@ namespace GameResources.MapData {
 		/// hasFinishedLoading is true.
 		/// </summary>
 		public void Awake() {
-			Timer setupTimer = new Timer();
+			Utils.Profiling.Timer setupTimer = new Utils.Profiling.Timer();
 
 			TextAsset mapDataAsset = Resources.Load<TextAsset>(mapDataResourceLocation);
 			string mapDataJsonText = mapDataAsset.text;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using GameData;

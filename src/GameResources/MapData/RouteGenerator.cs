@@ -4,8 +4,7 @@ using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Newtonsoft.Json.Linq;
-using Utils;
-using Utils.Algorithms;
+using static Utils.Algorithms;
 using UnityEngine;
 
 namespace GameResources.MapData

@@ -238,7 +238,7 @@ namespace GameViews.BottomNav
       {
         string parsedText = TextMarkup.Parse( game.TextFromInkAt( ":fogg_route_cant_be_bribed" ) );
 
-        if ( !parsedText.IsNullOrWhiteSpace() )
+        if ( !string.IsNullOrWhiteSpace( parsedText ) )
         {
           ClearFoggBubbles();
           // Goes through the event, so the text goes through the queue like any other hint.

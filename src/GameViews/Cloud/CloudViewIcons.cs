@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Utils;
+using Maths = Utils.Maths;
 
 namespace GameViews.Cloud
 {
@@ -13,7 +13,7 @@ namespace GameViews.Cloud
     {
         public Icon.IconData[] iconsData;
         public GameObject iconPrefab;
-        [Tooltip ("Horizontal spacing between icons, measured in pixels")]
+        [UnityEngine.Tooltip ("Horizontal spacing between icons, measured in pixels")]
         public float iconXSpacingInPixels = 150f;
 
         const float kIconFadeDuration = 0.25f;

@@ -6,7 +6,6 @@ using GameResources.MapData;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 namespace GameViews.Cloud
 {

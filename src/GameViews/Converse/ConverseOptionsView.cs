@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using GameResources.Items;
-using GameResources.Items.Modifiers;
 using Game.Conversation;
-using Game.Scripting;
 
 namespace GameViews.Converse
 {

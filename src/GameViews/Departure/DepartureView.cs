@@ -2,12 +2,10 @@ using Game;
 using GameData.Journeys;
 using GameResources;
 using GameViews.Departure.SubViews;
-using TextMarkup;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 namespace GameViews.Departure
 {
@@ -311,7 +309,7 @@ namespace GameViews.Departure
 
 					if (luggageReport.canBuyExtraSlots) {
 						var extraCapacityString = TextGen.Luggage.LuggageExtraCapacityFor(j);
-						var extraPrice = TextMarkup.TextGen.Money.PriceInPounds(luggageReport.extraSlotsCost);
+						var extraPrice = TextGen.Money.PriceInPounds(luggageReport.extraSlotsCost);
 						var extraBagsButtonText = extraCapacityString.ToUpper() + " - " + extraPrice;
 						
 						var extraBagsButton = AddExtraButton(extraBagsButtonText, () => {

@@ -1,9 +1,7 @@
 namespace GameViews.Globe
 {
 	using UnityEngine;
-	using GameViews.Globe.Impl;
-	using Utils;
-	using UnityEngine.Assertions;
+	using global::GameViews.Globe.Impl;
 
 	/// <summary>
 	/// Finds its managers and layers by fixed child names in Awake, so renaming a child breaks

@@ -1,5 +1,4 @@
 using System;
-using Utils;
 
 namespace GameViews.Globe
 {

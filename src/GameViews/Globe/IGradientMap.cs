@@ -1,6 +1,5 @@
 namespace GameViews.Globe
 {
-    using GameResources.MapData.Impl;
     using U3D.Threading.Tasks;
     using UnityEngine;
 

@@ -1,7 +1,6 @@
 using GameData;
 using GameData.Multiplayer;
 using UnityEngine;
-using Utils;
 using Vector3 = UnityEngine.Vector3;
 
 namespace GameViews.Globe

@@ -1,7 +1,7 @@
 using Game;
 using GameData;
 using UnityEngine;
-using Utils;
+using Maths = Utils.Maths;
 using Time = Utils.Time;
 using Vector3 = UnityEngine.Vector3;
 

@@ -1,9 +1,7 @@
 using Game;
 using GameResources.MapData;
-using Metrics;
 using UnityEngine;
-using Utils;
-using AnchorOffsetsExtension = Metrics.AnchorOffsetsExtension;
+using Maths = Utils.Maths;
 
 namespace GameViews.Globe
 {
@@ -110,6 +108,6 @@ namespace GameViews.Globe
 		private static GameData.IClock clock => GameData.Static.clock;
 		private static float currTimeOfDayProportion => (clock != null) ? clock.currentTimeOfDay.daysFloat : 0;
 		
-		private static IGlobeView globeView => Game.Static.globeView;
+		private static IGlobeView globeView => Static.globeView;
 	}
 }

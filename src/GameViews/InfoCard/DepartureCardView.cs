@@ -1,9 +1,6 @@
-using GameData.Traits;
 using GameResources.MapData;
-using GameResources.Transports;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 namespace GameViews.InfoCard
 {

@@ -2,9 +2,8 @@ using Game.Player;
 using GameData.Journeys;
 using GameResources;
 using GameResources.MapData;
-using GameResources.Transports;
 using UnityEngine;
-using Utils;
+using Hash = Utils.Hash;
 
 namespace GameViews.InfoCard
 {
@@ -79,7 +78,7 @@ namespace GameViews.InfoCard
 
 		public override int GetHashCode()
 		{
-			return Hash.Combine(journey.GetHashCode(), markedUpText.GetHashCode(), hasEmbarkButton.GetHashCode());
+			return Hash.Combine(new[] { journey.GetHashCode(), markedUpText.GetHashCode(), hasEmbarkButton.GetHashCode() });
 		}
 
 

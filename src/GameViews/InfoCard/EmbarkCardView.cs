@@ -1,11 +1,7 @@
 using System.Collections.Generic;
-using Game.Analytics;
 using GameData.Journeys;
-using GameData.Traits;
-using GameResources.Transports;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 namespace GameViews.InfoCard
 {

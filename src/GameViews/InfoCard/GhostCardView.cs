@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GameData.Multiplayer;
-using GameResources.Transports;
 using GameViews.Globe;
 using UnityEngine;
 using UnityEngine.UI;
@@ -153,6 +152,6 @@ namespace GameViews.InfoCard
 
 		private static GameData.IClock clock => GameData.Static.clock;
 
-		private static IGlobeView globeView => Game.Static.globeView;
+		private static IGlobeView globeView => Static.globeView;
 	}
 }

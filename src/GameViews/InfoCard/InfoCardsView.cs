@@ -1,16 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
 using GameData.Multiplayer;
 using GameViews.Globe;
-using GameViews.Popover;
-using Opencoding.ReferenceKeys;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using GameData.Clues;
 using GameResources.MapData;
-using Utils;
 
 namespace GameViews.InfoCard
 {

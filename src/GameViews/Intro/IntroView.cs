@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Utils;
+using Maths = Utils.Maths;
 
 namespace GameViews.Intro
 {
@@ -10,13 +10,13 @@ namespace GameViews.Intro
 		public class ElementData
 		{
 			public CanvasGroup elementGroup;
-			[Tooltip("The delay (after the previous element has finished) before the element shows, measured in seconds")]
+			[UnityEngine.Tooltip("The delay (after the previous element has finished) before the element shows, measured in seconds")]
 			public float delayBeforeShow = 1.0f;
-			[Tooltip("The length of the transition in, measured in seconds.")]
+			[UnityEngine.Tooltip("The length of the transition in, measured in seconds.")]
 			public float transitionInDuration = 0.9f;
-			[Tooltip("The duration for which the element is fully shown, measured in seconds.")]
+			[UnityEngine.Tooltip("The duration for which the element is fully shown, measured in seconds.")]
 			public float pauseDuration = 1.2f;
-			[Tooltip("The length of the transition out, measured in seconds.")]
+			[UnityEngine.Tooltip("The length of the transition out, measured in seconds.")]
 			public float transitionOutDuration = 0.9f;
 
 			/// <summary>

@@ -3,7 +3,6 @@ using UnityEngine;
 using GameData;
 using Game.Luggage;
 using Game.Player;
-using Game.Event;
 using GameResources.Items;
 using GameViews.Luggage;
 using GameViews.Market;
@@ -192,9 +191,9 @@ namespace GameViews.Item
 			player.DropInventoryItem(InventoryItem, InventoryItem.quantity);
 			marketAndLuggageView.InventoryChanged();
 
-			// While departing, a discarded item that the local market stocks goes back to the
+			// While the market is shown, a discarded item that the local market stocks goes back to the
 			// market grid instead of vanishing.
-			if (marketAndLuggageView.mode == MarketAndLuggageView.Mode.Departing && MarketItemExistsForItem(item))
+			if (marketAndLuggageView.mode == MarketAndLuggageViewMode.MarketAndLuggage && MarketItemExistsForItem(item))
 			{
 				ConvertToMarketItemView();
 			}
@@ -337,7 +336,7 @@ namespace GameViews.Item
 
 		private MarketItem CreateMarketItemFromItem()
 		{
-			return new MarketItem(item);
+			return new MarketItem(item, item.stats.basePrice);
 		}
 
 		protected override void DestroyItemSaleLabel()

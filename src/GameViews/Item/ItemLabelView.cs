@@ -2,7 +2,6 @@ using Game.Player;
 using GameData;
 using GameResources.Items;
 using GameViews.Market;
-using GameViews.Manila;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using GameViews.Luggage;
 using UnityEngine.UI;
-using GameViews.Manila;
 using GameResources.Items;
 
 namespace GameViews.Item {

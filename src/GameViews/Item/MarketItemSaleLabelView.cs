@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameViews.Manila;
 using GameViews.Luggage;
 using Game.Luggage;
 using GameData;

@@ -8,7 +8,7 @@ namespace GameViews.Luggage
 {
     public class SuitcaseView : ItemContainerViewBase
     {
-        public GameViews.Market.LuggageView luggageView;
+        public global::GameViews.Market.LuggageView luggageView;
 
         public SuitcaseViewItemContainer itemContainer;
 
@@ -114,7 +114,7 @@ namespace GameViews.Luggage
         public SuitcaseGhostIdleStateView ghostIdleView;
         public SuitcaseStateView ghostHoveredView;
 
-        public override void Init(GameViews.Market.MarketAndLuggageView marketAndLuggageView)
+        public override void Init(global::GameViews.Market.MarketAndLuggageView marketAndLuggageView)
         {
             base.Init(marketAndLuggageView);
             // Empty views get no Init here, so they are never hidden by Init.
@@ -272,14 +272,14 @@ namespace GameViews.Luggage
             state = GetState();
         }
 
-        void HandleOnHoldItem(GameViews.Item.ItemView itemView)
+        void HandleOnHoldItem(global::GameViews.Item.ItemView itemView)
         {
             // Picking up or dropping an item cancels any pending click.
             clickDownValid = false;
             state = GetState();
         }
 
-        void HandleOnReleaseItem(GameViews.Item.ItemView itemView)
+        void HandleOnReleaseItem(global::GameViews.Item.ItemView itemView)
         {
             clickDownValid = false;
             state = GetState();

@@ -121,7 +121,7 @@ namespace GameViews.Market
 
             // The spare suitcase is only offered while buying and only where this city's market
             // sells cases.
-            if (marketAndLuggageView.mode == MarketAndLuggageView.Mode.Buying
+            if (marketAndLuggageView.mode == MarketAndLuggageViewMode.MarketAndLuggage
                     && player.marketForCurrentCity.sellsCases == true)
             {
                 CreateGhostSuitcase();

@@ -1,7 +1,6 @@
 // displays the items sold by the market of the current city
 using UnityEngine.UI;
 using UnityEngine;
-using Utilities;
 using GameData;
 using Game.Player;
 using System.Collections.Generic;

@@ -17,7 +17,7 @@ namespace GameViews.Screenshot
             showHideAnimator = GetComponent<Animator>();
         }
 
-        static IScreenshotView screenshotView { get { return GameViews.Screenshot.Static.screenshotView; } }
+        static IScreenshotView screenshotView { get { return Static.screenshotView; } }
 
         static IGame game { get { return Game.Static.game; } }
 

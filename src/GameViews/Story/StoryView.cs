@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using Game;
 using GameViews.Settings;
-using ModalPanelFramework;
 
 namespace GameViews.Story
 {
@@ -115,8 +114,8 @@ namespace GameViews.Story
         _contents.color = Color.black;
 
         // Play "shuffling of paper" sound.
-        if (Static.gameAudio != null) {
-            Static.gameAudio.sfxController.PlayNewspaper();
+        if (Game.Static.gameAudio != null) {
+            Game.Static.gameAudio.sfxController.PlayNewspaper();
         }
       } else {
         panelImageComponent.color = Color.black.SetAlpha(0.9f);
@@ -177,7 +176,7 @@ namespace GameViews.Story
 
       ShowNextContent(IsOptionInline(option));
 
-      _contents.AnimateLayout();
+      _contents.AnimateLayout(false);
 
       if (Game.Constants.kAutoPlay)
         DebugAutoPlayChoice();
@@ -379,6 +378,6 @@ namespace GameViews.Story
     void DebugAutoPlayChoice() {
     }
 
-    static Game.Player.IPlayer player { get { return Static.player; } }
+    static Game.Player.IPlayer player { get { return Game.Static.player; } }
   }
 }

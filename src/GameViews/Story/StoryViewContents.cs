@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 using System.Collections;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

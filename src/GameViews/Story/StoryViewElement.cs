@@ -69,7 +69,7 @@ namespace GameViews.Story {
 		protected virtual void Update () {
 			// A duration of zero divides by zero in the normalization; the result is clamped
 			// below.
-			float targetAlpha = MathX.Normalize(_fadeStartTimeAbsolute, _fadeStartTimeAbsolute + simpleFadeDuration, Time.time);
+			float targetAlpha = Utils.Maths.Norm(Time.time, _fadeStartTimeAbsolute, _fadeStartTimeAbsolute + simpleFadeDuration);
 			targetAlpha = Mathf.Clamp01(targetAlpha);
 			if (targetAlpha != alpha) {
 				alpha = targetAlpha;

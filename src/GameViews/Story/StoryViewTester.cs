@@ -1,4 +1,3 @@
-using GameViews.Inventory;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -75,7 +75,7 @@ public class TooltipManagerView : MonoBehaviour, ITooltipManagerView
 			else
 			{
 				// Passes unscaled time, so the delay does not depend on Time.timeScale.
-				hoverTimer.Loop(Time.unscaledTime);
+				hoverTimer.Loop(Time.unscaledDeltaTime);
 			}
 		}
 		else if(hoveredTooltipInfo != null)

@@ -5,7 +5,7 @@ using GameData;
 using GameData.Journeys;
 using GameData.Multiplayer;
 using Game.Player;
-using GameViews.Share;
+using System.Linq;
 
 namespace Game.Multiplayer.Parse
 {
@@ -150,7 +150,7 @@ namespace Game.Multiplayer.Parse
 			{
 				// An event that appears in both lists occurs twice in the sequence and may be
 				// subscribed twice.
-				return uploadCausingGameEvents.Concat (incidentEvents);
+				return uploadCausingGameEvents.Concat (incidentEvents).ToList();
 			}
 		}
 

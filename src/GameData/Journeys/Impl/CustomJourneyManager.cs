@@ -3,7 +3,6 @@ using GameViews.Globe;
 using GameViews.Globe.Impl;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 
 namespace GameData.Journeys.Impl
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using Parse;
 using UnityEngine;
-using Utils;
+using UserData = Utils.UserData;
 
 namespace GameData.Multiplayer.Parse {
     /// <summary>

@@ -3,10 +3,7 @@ using System.Collections.ObjectModel;
 using GameResources.MapData;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using U3D.Threading;
 using U3D.Threading.Tasks;
-using UI.Async;
-using Utils;
 using GameData;
 
 namespace GameResources.Conversation.Impl

@@ -3,13 +3,10 @@ using UnityEngine;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using U3D.Threading.Tasks;
-using Utils;
 using GameData;
-using Timer = Utils.Profiling.Timer;
+using ProfilingTimer = Utils.Profiling.Timer;
 using Resources = UnityEngine.Resources;
-using LoadTaskUtils = U3D.Threading.LoadTaskUtils;
 using StringUtils = Utils.StringUtils;
-using Utils.Options.DeveloperConsole;
 
 namespace GameResources.Conversation.Impl
 {
@@ -44,7 +41,7 @@ namespace GameResources.Conversation.Impl
 			get { return _tags; }
 		}
 
-		public ReadOnlyDictionary<string, ICastMember> castMembers {
+		public Utils.ReadOnlyDictionary<string, ICastMember> castMembers {
 			get { return _castMembers.AsReadOnly (); }
 		}
 
@@ -63,7 +60,7 @@ namespace GameResources.Conversation.Impl
 			// called there. The parsing itself runs later in the continuation.
 			var conversationDataText = Resources.Load<TextAsset> (conversationDataResourceLocation).text;
 
-			var timer = new Timer ();
+			var timer = new ProfilingTimer ();
 			// Chained onto the map load because each CastMember looks up its departure city in the
 			// map data.
 			_asyncLoadTask = Static.mapData.asyncLoadTask.ContinueWith (task => {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TextMarkup;
 
 namespace GameViews.Departure.SubViews
 {

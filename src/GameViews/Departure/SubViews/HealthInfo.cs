@@ -58,8 +58,8 @@ namespace GameViews.Departure.SubViews
 
 		void RefreshView ()
 		{
-			bodyTextUI.text = TextMarkup.TextMarkup.Parse(bodyText);
-			healthInfoTextUI.text = TextMarkup.TextMarkup.Parse(healthInfoText);
+			bodyTextUI.text = TextMarkup.Parse(bodyText);
+			healthInfoTextUI.text = TextMarkup.Parse(healthInfoText);
 			healthInfoTextUI.gameObject.SetActive(!healthInfoTextUI.text.IsNullOrEmpty());
 		}
 

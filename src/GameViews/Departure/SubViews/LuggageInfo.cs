@@ -18,7 +18,7 @@ namespace GameViews.Departure.SubViews
 		public string text {get {return _text;} 
 			set {
 				_text = value;
-				bodyTextUI.text = TextMarkup.TextMarkup.Parse (value);
+				bodyTextUI.text = TextMarkup.Parse (value);
 			} 
 		}
 
@@ -48,7 +48,7 @@ namespace GameViews.Departure.SubViews
 			bool overweight = suitcaseCount > maximumSuitcases;
 			string startN = overweight ? "<n>" : string.Empty;
 			string endN = overweight ? "</n>" : string.Empty;
-			counterTextUI.text = TextMarkup.TextMarkup.Parse(startN + suitcaseCount.ToString() + endN + "/" + maximumSuitcases.ToString());
+			counterTextUI.text = TextMarkup.Parse(startN + suitcaseCount.ToString() + endN + "/" + maximumSuitcases.ToString());
 		}
 	}
 }

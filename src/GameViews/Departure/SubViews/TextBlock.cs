@@ -16,7 +16,7 @@ namespace GameViews.Departure.SubViews
 			get{ return _contents; }
 			set {
 				_contents = value;
-				_text.text = TextMarkup.TextMarkup.Parse (value);
+				_text.text = TextMarkup.Parse (value);
 			}
 		}
 

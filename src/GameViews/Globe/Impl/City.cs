@@ -3,7 +3,8 @@ using GameData;
 using GameResources.MapData;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
+using System.Linq;
+using Maths = Utils.Maths;
 using Color = UnityEngine.Color;
 using Time = UnityEngine.Time;
 
@@ -15,7 +16,7 @@ namespace GameViews.Globe.Impl {
 	public class City : MonoBehaviour, IMutableCity {
 		public CityManager owner;
 		public CityText cityTextPrefab = null;
-		[Tooltip("The speed, in alpha change per second, at which the text should fade in/out.")]
+		[UnityEngine.Tooltip("The speed, in alpha change per second, at which the text should fade in/out.")]
 		[Range(0, float.MaxValue)] public float textFadeSpeed = 1;
 		[Range(0, 1)] public float nonSelectedOpacityMultiplier = 1;
 
@@ -326,7 +327,7 @@ namespace GameViews.Globe.Impl {
 					// The name is fully opaque at the minimum fade distance and gone at the
 					// maximum. For example, with a range of 10 to 20, a distance of 15 gives an
 					// alpha of 0.5.
-					desiredNameOpacity = 1 - MathX.Normalize(calculatedMinTextFadeDist, calculatedMaxTextFadeDist, dist);
+					desiredNameOpacity = 1 - Utils.Maths.Norm(dist, calculatedMinTextFadeDist, calculatedMaxTextFadeDist);
 				}
 				if (!isSelectedOrHovered) {
 					desiredNameOpacity *= nonSelectedOpacityMultiplier;
@@ -368,11 +369,11 @@ namespace GameViews.Globe.Impl {
 			if (showMilesInfoTimer == null) {
 				showMilesInfoTimer = new Timer(showMilesInfoTime);
 				showMilesInfoTimer.Start();
-			} else if (showMilesInfoTimer.timerState == TimerState.TimeRunning) {
+			} else if (showMilesInfoTimer.timerState == TimerState.Playing) {
 				var dist = GlobeMaths.SurfaceDistanceInMiles(GlobeMaths.SurfaceDistanceBetweenCoordinates(player.coordinates, cityInfo.location));
 				// Rounded to two significant figures. For example, 1,234 miles shows as "1,200
 				// miles away".
-				dist = MathX.RoundToSig(dist, 2);
+				dist = Utils.Maths.RoundToSignificantFigures((int)dist, 2);
 				retval = string.Format("{0:N0}", dist);
 				retval += " miles away";
 			}

@@ -1,8 +1,7 @@
 namespace GameViews.Globe.Impl
 {
 	using UnityEngine;
-	using Vectrosity;
-	using Utils;
+	using Maths = Utils.Maths;
 	
 	/// <summary>
 	/// Picks the sprite and colour from the city state, and scales the dot with camera distance.

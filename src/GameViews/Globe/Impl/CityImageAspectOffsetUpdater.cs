@@ -1,5 +1,6 @@
 using UnityEngine;
-using Utils;
+using Maths = Utils.Maths;
+using Render = Utils.Render;
 
 namespace GameViews.Globe.Impl {
 	/// <summary>

@@ -3,7 +3,6 @@ namespace GameViews.Globe.Impl
 	using UnityEngine;
 	using GameResources;
 	using GameResources.MapData;
-	using Utils;
 	
 	/// <summary>
 	/// Shows one city's landmark sprite, placed from asset data. It is rebuilt lazily when the name
@@ -102,9 +101,9 @@ namespace GameViews.Globe.Impl
 			}
 		}
 		
-		private static GameResources.IAssetData assetData {
+		private static global::GameResources.IAssetData assetData {
 			get {
-				return GameResources.Static.assetData;
+				return global::GameResources.Static.assetData;
 			}
 		}
 		
@@ -124,7 +123,7 @@ namespace GameViews.Globe.Impl
 		void Update ()
 		{
 			// Sprite work happens only while the landmark is drawn, or under tests.
-			if (internalDrawLandmark || Test.isRunningTests) {
+			if (internalDrawLandmark || Utils.Test.isRunningTests) {
 				UpdateLandmarkSprite();
 			}
 
@@ -168,7 +167,7 @@ namespace GameViews.Globe.Impl
 		
 		private static IMapData mapData {
 			get {
-				return GameResources.Static.mapData;
+				return global::GameResources.Static.mapData;
 			}
 		}
 		

@@ -2,7 +2,7 @@ namespace GameViews.Globe.Impl
 {
 	using UnityEngine;
 	using UnityEngine.UI;
-	using Utils;
+	using Maths = Utils.Maths;
 
 	/// <summary>
 	/// Scales a city's label and spaces its name and info lines by the label's distance to the main

@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using GameData;
-using GameData.GameView;
 using GameData.Multiplayer;
 using GameResources;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
+using Maths = Utils.Maths;
 
 namespace GameViews.Globe.Impl
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GameData.Multiplayer;
 using UnityEngine;
-using Utils;
 
 namespace GameViews.Globe.Impl
 {

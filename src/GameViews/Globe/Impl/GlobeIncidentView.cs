@@ -2,7 +2,7 @@ using GameData.Multiplayer;
 using GameResources;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
+using Maths = Utils.Maths;
 using Vector3 = UnityEngine.Vector3;
 
 namespace GameViews.Globe.Impl

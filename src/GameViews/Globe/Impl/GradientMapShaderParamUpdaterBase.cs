@@ -239,7 +239,7 @@ namespace GameViews.Globe.Impl
         {
             get
             {
-                return GameViews.Static.globeView != null ? GameViews.Static.globeView.gradientMap : null;
+                return global::GameViews.Static.globeView != null ? global::GameViews.Static.globeView.gradientMap : null;
             }
         }
         
@@ -255,7 +255,7 @@ namespace GameViews.Globe.Impl
         {
             get
             {
-                return GameViews.Static.globeView != null ? GameViews.Static.globeView.earthSphere : null;
+                return global::GameViews.Static.globeView != null ? global::GameViews.Static.globeView.earthSphere : null;
             }
         }
 

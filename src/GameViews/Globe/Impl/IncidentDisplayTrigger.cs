@@ -4,7 +4,7 @@ using Game.Player;
 using GameData;
 using GameData.Multiplayer;
 using UnityEngine;
-using Utils;
+using Maths = Utils.Maths;
 using IGame = Game.IGame;
 using Time = Utils.Time;
 using Random = Utils.Random;

@@ -4,7 +4,6 @@ using GameData;
 using GameData.Journeys;
 using GameResources.MapData;
 using UnityEngine;
-using Utils;
 
 namespace GameViews.Globe.Impl
 {
@@ -217,7 +216,7 @@ namespace GameViews.Globe.Impl
                     costIcon.targetJourney = journeyInfo;
                     costIcon.screenPos = globeView.WorldPositionToUIPosition(worldPos);
                     // With no player every journey is shown as available.
-                    costIcon.colourScheme = (player == null || player.journeysAvailableToLeaveNow.Contains(journeyInfo)) ? JourneyCostIcon.ColourScheme.Available : JourneyCostIcon.ColourScheme.NotAvailable;
+                    costIcon.colourScheme = (player == null || player.journeysAvailableToLeaveNow.Contains(journeyInfo)) ? JourneyCostIcon.ColourScheme.Available : JourneyCostIcon.ColourScheme.Unavailable;
                     costIcon.cost = cost;
                     costIcon.isShown = true;
                 }

@@ -1,6 +1,6 @@
 using GameData.Multiplayer;
 using UnityEngine;
-using Utils;
+using System.Linq;
 
 namespace GameViews.Globe.Impl
 {

@@ -1,5 +1,4 @@
 using Game.Player;
-using Game.Stat;
 using UnityEngine;
 
 namespace GameViews.Globe.Test
@@ -33,6 +32,6 @@ namespace GameViews.Globe.Test
 		}
 
 
-		private static IGlobeView globeView => Game.Static.globeView;
+		private static IGlobeView globeView => Static.globeView;
 	}
 }

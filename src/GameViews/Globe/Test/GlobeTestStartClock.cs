@@ -5,7 +5,7 @@ namespace GameViews.Globe.Test
 {
 	public class GlobeTestStartClock: MonoBehaviour
 	{
-		[Tooltip("The speed at which the clock should be set to progress time (measured in real seconds per game hour)")]
+		[UnityEngine.Tooltip("The speed at which the clock should be set to progress time (measured in real seconds per game hour)")]
 		public float timeSpeed = 5f;
 		
 		

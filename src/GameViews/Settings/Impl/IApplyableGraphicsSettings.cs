@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utils;
 
 namespace GameViews.Settings.Impl
 {
@@ -21,5 +20,18 @@ namespace GameViews.Settings.Impl
     [System.Serializable]
     public class IApplyableGraphicsSettingsContainer : IUnifiedContainer<IApplyableGraphicsSettings>
     {
+    }
+
+    /// <summary>
+    /// Pending graphics changes waiting to be applied or thrown away.
+    /// </summary>
+    public interface IApplyableGraphicsSettings {
+        bool hasChanges { get; }
+
+        /// <summary>
+        /// The settings are passed by ref so the changes are written into the caller's copy.
+        /// </summary>
+        void ApplyChangesTo(ref GraphicsSettingsData settings);
+        void DiscardPendingChanges();
     }
 }

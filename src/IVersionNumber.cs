@@ -1,0 +1,7 @@
+/// <summary>
+/// The game's version, as recorded in saves and uploads.
+/// </summary>
+public interface IVersionNumber {
+	string versionNumberString { get; }
+	string versionWithTimeStamp { get; }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Whether a Timer is counting.
+/// </summary>
+public enum TimerState {
+	Stopped,
+	Playing,
+}

@@ -1,0 +1,63 @@
+// The program: the host's part. It registers the game's scenes (built in code), loads SplashScreen and runs
+// frames, paced in real time (--unpaced runs them as fast as they go), until Application.Quit or until its
+// standard input has ended. Each line typed is handed to the in-game console once the game is set up.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Threading;
+using Opencoding.CommandHandlerSystem;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Start {
+	public static class Program {
+		public static int Main( string[] args ) {
+			bool paced = Array.IndexOf( args, "--unpaced" ) < 0;
+			Scenes.Register();
+
+			var lines = new BlockingCollection<string>();
+			var reader = new Thread( () => {
+				string line;
+				while( ( line = Console.ReadLine() ) != null ) {
+					lines.Add( line );
+				}
+				lines.CompleteAdding();
+			} ) { IsBackground = true };
+			reader.Start();
+
+			SceneManager.LoadScene( "SplashScreen" );
+			var clock = Stopwatch.StartNew();
+			double simulated = 0;
+			int settleFrames = -1;
+			while( !EngineLoop.quitRequested && settleFrames != 0 ) {
+				if( isGameReady ) {
+					string line;
+					while( lines.TryTake( out line ) ) {
+						Console.WriteLine( "> " + line );
+						CommandHandlers.HandleCommand( line );
+					}
+					// Once the input has ended and all it held was handed on, a second of frames lets it take effect.
+					if( lines.IsCompleted && settleFrames < 0 ) {
+						settleFrames = (int)( 1f / EngineLoop.frameStep );
+					}
+				}
+				EngineLoop.RunFrame();
+				if( settleFrames > 0 ) {
+					settleFrames--;
+				}
+				simulated += EngineLoop.frameStep;
+				if( paced ) {
+					var ahead = simulated - clock.Elapsed.TotalSeconds;
+					if( ahead > 0 ) {
+						Thread.Sleep( TimeSpan.FromSeconds( ahead ) );
+					}
+				}
+			}
+			return 0;
+		}
+
+		static bool isGameReady {
+			get { return Game.Static.game != null && Game.Static.game.isGameSetupComplete; }
+		}
+	}
+}

@@ -1,0 +1,76 @@
+// Stand-in for the Unity engine's EventSystem, its event data and EventTrigger (UnityEngine.EventSystems). No pointer is attached, so raycasts find nothing.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems {
+	public class EventSystem : UIBehaviour {
+		static readonly List<EventSystem> _systems = new List<EventSystem>();
+
+		// The first enabled event system, as in the engine.
+		public static EventSystem current { get { return _systems.Count > 0 ? _systems[ 0 ] : null; } }
+
+		[System.NonSerialized] GameObject _selected;
+
+		public GameObject currentSelectedGameObject { get { return _selected; } }
+
+		// The old selection hears OnDeselect and the new one OnSelect.
+		public void SetSelectedGameObject( GameObject selected ) {
+			if( selected == _selected ) {
+				return;
+			}
+			var data = new BaseEventData( this );
+			if( _selected != null ) {
+				foreach( var handler in _selected.GetComponents<IDeselectHandler>() ) {
+					handler.OnDeselect( data );
+				}
+			}
+			_selected = selected;
+			if( selected != null ) {
+				foreach( var handler in selected.GetComponents<ISelectHandler>() ) {
+					handler.OnSelect( data );
+				}
+			}
+		}
+
+		// Nothing is drawn, so no graphic lies under any point.
+		public void RaycastAll( PointerEventData eventData, List<RaycastResult> raycastResults ) {
+			raycastResults.Clear();
+		}
+
+		protected override void OnEnable() {
+			base.OnEnable();
+			_systems.Add( this );
+		}
+
+		protected override void OnDisable() {
+			_systems.Remove( this );
+			base.OnDisable();
+		}
+	}
+
+	public class BaseEventData {
+		readonly EventSystem _eventSystem;
+
+		public BaseEventData( EventSystem eventSystem ) { _eventSystem = eventSystem; }
+
+		public EventSystem eventSystem { get { return _eventSystem; } }
+	}
+
+	public class PointerEventData : BaseEventData {
+		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+
+		public PointerEventData( EventSystem eventSystem ) : base( eventSystem ) {}
+
+		public Vector2 position { get; set; }
+		public Vector2 delta { get; set; }
+		public Vector2 scrollDelta { get; set; }
+		public InputButton button { get; set; }
+	}
+
+	public struct RaycastResult {
+		public GameObject gameObject { get; set; }
+	}
+
+	// No pointer events arrive, so it never fires; it stands as a component only.
+	public class EventTrigger : MonoBehaviour {
+	}
+}

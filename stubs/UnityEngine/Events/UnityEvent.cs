@@ -1,0 +1,36 @@
+// Stand-in for the Unity engine's UnityEngine.Events (UnityEvent and UnityAction): listeners added in code are called on Invoke.
+using System.Collections.Generic;
+
+namespace UnityEngine.Events {
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>( T0 arg0 );
+
+	public class UnityEvent {
+		readonly List<UnityAction> _listeners = new List<UnityAction>();
+
+		public void AddListener( UnityAction call ) { _listeners.Add( call ); }
+		public void RemoveListener( UnityAction call ) { _listeners.Remove( call ); }
+		public void RemoveAllListeners() { _listeners.Clear(); }
+
+		// A copy is walked, so a listener may add or remove listeners while the event runs.
+		public void Invoke() {
+			foreach( var call in _listeners.ToArray() ) {
+				call();
+			}
+		}
+	}
+
+	public abstract class UnityEvent<T0> {
+		readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+
+		public void AddListener( UnityAction<T0> call ) { _listeners.Add( call ); }
+		public void RemoveListener( UnityAction<T0> call ) { _listeners.Remove( call ); }
+		public void RemoveAllListeners() { _listeners.Clear(); }
+
+		public void Invoke( T0 arg0 ) {
+			foreach( var call in _listeners.ToArray() ) {
+				call( arg0 );
+			}
+		}
+	}
+}
