@@ -94,7 +94,7 @@ public static class TextGen
                 }
                 else
                 {
-                    string joiner = value % 10 == 1 ? "-" : " ";
+                    string joiner = "-";
                     result = tenWord + joiner + digitWord;
                 }
             }
@@ -113,9 +113,9 @@ public static class TextGen
     public static class Lists
     {
         /// <summary>
-        /// Elements come out in reverse order. The last element is written first, and the
-        /// terminating delimiter goes before the first element. For example, [a, b, c] gives "c, b
-        /// and a". A single element has no delimiter, and an empty list gives an empty string.
+        /// i counts the elements still to come, so the terminating delimiter goes before the last
+        /// element. For example, [a, b, c] gives "a, b and c". A single element has no delimiter,
+        /// and an empty list gives an empty string.
         /// </summary>
         public static string ListStringsFrom(IList<string> strings, string elementFormatString, string terminatingDelimiter, Capitalise makeCapital = Capitalise.No)
         {
@@ -124,7 +124,7 @@ public static class TextGen
 
             for (int i = count - 1; i >= 0; i--)
             {
-                string displayName = strings[i];
+                string displayName = strings[count - 1 - i];
 
                 sb.AppendFormat(elementFormatString, displayName);
 

@@ -656,6 +656,7 @@ namespace Game
 
 		private void OverviewViewControllerRequestsClose()
 		{
+			HideOverview ();
 		}
 
 		private void GameMenuRequestedClose()
@@ -669,6 +670,7 @@ namespace Game
 
 		private void GameMenuRequestedCredits()
 		{
+			creditsView.isShown = true;
 		}
 
 		private void CreditsRequestedClose()

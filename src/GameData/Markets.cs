@@ -73,7 +73,7 @@ namespace GameData {
                 ICityInfo purchaseCityForCalculatingSaleMarket = PurchaseCityForComputingSaleMarket(item);
 
                 if (purchaseCityForCalculatingSaleMarket != null) {
-                    _saleMarketForItem[item] = SaleMarketForItemFromPurchaseCity(item, purchaseCityForCalculatingSaleMarket);
+                    result = _saleMarketForItem[item] = SaleMarketForItemFromPurchaseCity(item, purchaseCityForCalculatingSaleMarket);
 
                     // Clearing the purchase city marks the sale market as computed, so
                     // PurchaseCityForComputingSaleMarket returns null from here on.

@@ -565,9 +565,8 @@ namespace Teltedor
 		public ContentElement BuildingBlockWithName(string buildingBlockName)
 		{
 			if(buildingBlocks != null) {
-				// Throws for an unknown name when the knot has building blocks, but returns null
-				// when it has none.
-				return buildingBlocks[buildingBlockName];
+				// Null for a name this knot lacks, so the search goes on in the knots around it.
+				return buildingBlocks.GetOrDefault(buildingBlockName);
 			}
 			return null;
 		}

@@ -35,7 +35,7 @@ namespace Start {
 			root.AddComponent<global::GameData.Journeys.JourneyData>();
 			root.AddComponent<Items>();
 			root.AddComponent<ClueGeneration>();
-			root.AddComponent<VersionNumber>();
+			root.AddComponent<VersionNumber>().version = "1.0";
 			root.AddComponent<GameDataLoadFinished>();
 		}
 	}

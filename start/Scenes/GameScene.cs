@@ -23,10 +23,11 @@ namespace Start {
 			Build.Obj( "EventSystem" ).AddComponent<EventSystem>();
 
 			// The main camera looks at the globe (a unit sphere at the origin) from where GlobeCamera.Reset puts
-			// it: over coordinates (0.5, 0.25), 3 units above the surface. GlobeCamera moves it every frame.
+			// it: over coordinates (0.5, 0.25), 3 units above the surface. GlobeCamera moves it every frame, as low as
+			// 0.04 above the surface when zoomed on a city, so its near plane lies closer than that.
 			var cameraObj = Build.Obj( "Main Camera" );
 			cameraObj.tag = "MainCamera";
-			cameraObj.AddComponent<Camera>();
+			cameraObj.AddComponent<Camera>().nearClipPlane = 0.01f;
 			cameraObj.AddComponent<AudioListener>();
 			var cameraListener = cameraObj.AddComponent<CameraListener>();
 			var cameraPosition = GlobeMaths.CoordinatesToWorld( new Vector2( 0.5f, 0.25f ) ) * 4f;

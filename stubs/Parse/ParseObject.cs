@@ -154,11 +154,11 @@ namespace Parse
 			var data = new Dictionary<string, object>();
 			foreach (var field in record)
 			{
-				var value = (System.Text.Json.JsonElement)field.Value;
+				var value = field.Value as System.Text.Json.JsonElement?;
 				if (field.Key == "updatedAt")
-					UpdatedAt = DateTime.Parse(value.GetString(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+					UpdatedAt = DateTime.Parse(value.Value.GetString(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
 				else if (field.Key != "createdAt" && field.Key != "password" && field.Key != "ACL")
-					data[field.Key] = ParseStore.Decode(value);
+					data[field.Key] = value.HasValue ? ParseStore.Decode(value.Value) : null;
 			}
 			_data = data;
 			_changed.Clear();

@@ -115,9 +115,8 @@ namespace GameData.Journeys
 			// nearest sailing; this fails when the journey has no sailing days.
 			var weekdaysInOrderAfterDepartTime = new List<Constants.Weekday>(sailings.OrderBy(weekday => Constants.DaysBetweenWeekdays(firstDepartWeekday, weekday)));
 			var firstWeekdayPointAfter = weekdaysInOrderAfterDepartTime.First();
-			// Resolved relative to the current day, not startDay, to turn the weekday back into a
-			// day number.
-			int firstSailingPointAfterDayNumber = gameData.DayNumberForRelativeWeekday(currentDay, firstWeekdayPointAfter, 0);
+			// Resolved relative to startDay, to turn the weekday back into a day number.
+			int firstSailingPointAfterDayNumber = gameData.DayNumberForRelativeWeekday(startDay, firstWeekdayPointAfter, 0);
 			var result = Utils.Time.ForDays(firstSailingPointAfterDayNumber) + journey.info.departureTime;
 			return result;
 		}

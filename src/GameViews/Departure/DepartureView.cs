@@ -553,7 +553,7 @@ namespace GameViews.Departure
 
 			// Keys follow the rebuilt rows, matched by name: the open-luggage button, named after
 			// its text, takes priority over the go button.
-			if (gameObject.FindChildWithName ("OPEN LUGGAGE") != null)
+			if (_extraContentsObj.FindChildWithName ("OPEN LUGGAGE") != null)
 				OnClickedOpenLuggage ();
 			else if (gameObject.GetComponentInChildren<GoButton> () != null)
 				OnGoButtonClicked ();

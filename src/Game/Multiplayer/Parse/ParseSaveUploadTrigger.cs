@@ -148,9 +148,7 @@ namespace Game.Multiplayer.Parse
 		{
 			get
 			{
-				// An event that appears in both lists occurs twice in the sequence and may be
-				// subscribed twice.
-				return uploadCausingGameEvents.Concat (incidentEvents).ToList();
+				return uploadCausingGameEvents.Concat (incidentEvents).Distinct().ToList();
 			}
 		}
 
