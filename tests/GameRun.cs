@@ -2,8 +2,12 @@
 // loads it, frames stepped by the [UnityTest] runner, and the game's own objects looked up afterwards.
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.UI;
+using GameViews.Story;
 using UnityEngine.SceneManagement;
 
 public static class GameRun {
@@ -34,6 +38,23 @@ public static class GameRun {
 		while( !condition() ) {
 			if( Time.unscaledTime > end ) {
 				Assert.Fail( "Waited " + seconds + " s for " + ( what ?? "a condition" ) );
+			}
+			yield return null;
+		}
+	}
+
+	/// Clicks the first choice or the continue button, once each as it appears, until the story view has no
+	/// story (within ten minutes of simulated time).
+	public static IEnumerator PlayStoryToItsEnd() {
+		float end = Time.unscaledTime + 600f;
+		var clicked = new HashSet<Button>();
+		while( GameViews.Static.storyView.hasStory ) {
+			Assert.Less( Time.unscaledTime, end, "the story did not end" );
+			var button = UnityEngine.Object.FindObjectsOfType<StoryContinueElement>().Select( e => e.GetComponent<Button>() )
+				.Concat( UnityEngine.Object.FindObjectsOfType<StoryChoiceElement>().Where( e => e.sentenceElement.alpha > 0.8f ).Select( e => e.GetComponent<Button>() ) )
+				.FirstOrDefault( b => b != null && clicked.Add( b ) );
+			if( button != null ) {
+				button.onClick.Invoke();
 			}
 			yield return null;
 		}

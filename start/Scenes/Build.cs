@@ -31,6 +31,11 @@ namespace Start {
 			return obj;
 		}
 
+		/// Sets a private serialized field, as the engine's serializer does from the scene.
+		public static void Serialized( object target, string field, object value ) {
+			target.GetType().GetField( field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).SetValue( target, value );
+		}
+
 		public static T Add<T>( GameObject obj ) where T : Component {
 			return obj.AddComponent<T>();
 		}

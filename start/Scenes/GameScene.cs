@@ -18,7 +18,7 @@ namespace Start {
 			var analyticsPrefab = Build.Prefab( "GoogleAnalytics" );
 			analyticsPrefab.AddComponent<GoogleAnalytics>();
 			var analyticsInitializer = Build.Obj( "GoogleAnalyticsInitializer" ).AddComponent<GoogleAnalyticsInitializer>();
-			Serialized( analyticsInitializer, "_googleAnalyticsPrefab", analyticsPrefab );
+			Build.Serialized( analyticsInitializer, "_googleAnalyticsPrefab", analyticsPrefab );
 
 			Build.Obj( "EventSystem" ).AddComponent<EventSystem>();
 
@@ -154,11 +154,6 @@ namespace Start {
 		static AudioClip Clip( string name, float seconds ) {
 			const int frequency = 44100;
 			return AudioClip.Create( name, (int)( seconds * frequency ), 1, frequency, false );
-		}
-
-		/// Sets a private serialized field, as the engine's serializer does from the scene.
-		static void Serialized( object target, string field, object value ) {
-			target.GetType().GetField( field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic ).SetValue( target, value );
 		}
 	}
 }

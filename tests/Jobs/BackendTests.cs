@@ -278,23 +278,7 @@ public class BackendTests {
 	static IEnumerator Explore() {
 		DynamicEvent.Raise( "CityMenuExploreChosen" );
 		yield return GameRun.Until( () => GameViews.Static.storyView.hasStory, 120f, "the explore story" );
-		yield return ReadStory();
-	}
-
-	/// Clicks the continue button or the first choice, as each appears, until the story is done.
-	static IEnumerator ReadStory() {
-		var clicked = new HashSet<Button>();
-		float end = Time.unscaledTime + 600f;
-		while( GameViews.Static.storyView.hasStory ) {
-			Assert.Less( Time.unscaledTime, end, "the story did not end" );
-			var button = Object.FindObjectsOfType<StoryContinueElement>().Select( e => e.GetComponent<Button>() )
-				.Concat( Object.FindObjectsOfType<StoryChoiceElement>().Where( e => e.sentenceElement.alpha > 0.8f ).Select( e => e.GetComponent<Button>() ) )
-				.FirstOrDefault( b => b != null && clicked.Add( b ) );
-			if( button != null ) {
-				button.onClick.Invoke();
-			}
-			yield return null;
-		}
+		yield return GameRun.PlayStoryToItsEnd();
 	}
 
 	/// From London: explore (which reveals the journeys), embark on the journey to the city from its card,
@@ -311,7 +295,7 @@ public class BackendTests {
 		while( player.currentCity == null || player.currentCity.name != cityName ) {
 			Assert.Less( Time.unscaledTime, end, "the arrival" );
 			if( GameViews.Static.storyView.hasStory ) {
-				yield return ReadStory();
+				yield return GameRun.PlayStoryToItsEnd();
 			}
 			yield return null;
 		}

@@ -16,7 +16,7 @@ public class TripTests {
 	public IEnumerator PrologueEndsInLondonWhereAClickOpensTheCityMenu() {
 		try {
 			yield return GameRun.NewTrip( skipPrologue: false );
-			yield return TripRun.PlayStoryToItsEnd();
+			yield return GameRun.PlayStoryToItsEnd();
 			var camera = GameRun.game.globeCameraControls;
 			yield return GameRun.Until( () => !GameViews.Static.introView.isShown && camera.mode == Game.GlobeCameraControls.Mode.User, 60f, "the intro's end" );
 			Assert.IsFalse( GameRun.game.prologueActive );

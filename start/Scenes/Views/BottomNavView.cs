@@ -1,7 +1,6 @@
 // The bottom bar: Fogg's panel with his health, the button that focuses the camera on the player, and the anchor
 // where his speech bubbles appear (made from the bubble prefab, with its plain and bribe button prefabs).
 // ViewParts, at the end, holds the UI pieces the views of this set share.
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using GameViews.BottomNav;
@@ -101,13 +100,8 @@ namespace Start {
 			}
 		}
 
-		/// UI pieces shared by the views of this set, and the setting of private inspector fields.
+		/// UI pieces shared by the views of this set.
 		static class ViewParts {
-			/// Sets a private [SerializeField] field, as the engine's serializer does from the scene.
-			public static void SetSerialized( object target, string field, object value ) {
-				target.GetType().GetField( field, BindingFlags.Instance | BindingFlags.NonPublic ).SetValue( target, value );
-			}
-
 			/// A UI object holding a canvas (a root canvas, fitted to the screen).
 			public static GameObject CanvasObj( string name, GameObject parent ) {
 				var obj = Build.Ui( name, parent );

@@ -1,7 +1,6 @@
 // The departure view: the panel shown before leaving on a journey, with the journey's name, destination, time,
 // transport and price, a close button, and a list of rows (countdown, warnings, luggage, health, buttons) that the
 // view fills from its row prefabs.
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using GameViews.Departure.SubViews;
@@ -44,13 +43,13 @@ namespace Start {
 
 			var view = root.AddComponent<global::GameViews.Departure.DepartureView>();
 			close.onClick.AddListener( view.OnCloseButtonClicked );
-			DepartureParts.SetSerialized( view, "_journeyNameText", journeyName );
-			DepartureParts.SetSerialized( view, "_costText", cost );
-			DepartureParts.SetSerialized( view, "_transportImage", transportImage );
-			DepartureParts.SetSerialized( view, "_destinationNameText", destinationName );
-			DepartureParts.SetSerialized( view, "_departureTimeText", departureTime );
-			DepartureParts.SetSerialized( view, "_closeButtonObj", closeButton );
-			DepartureParts.SetSerialized( view, "_extraContentsObj", extraContents.gameObject );
+			Build.Serialized( view, "_journeyNameText", journeyName );
+			Build.Serialized( view, "_costText", cost );
+			Build.Serialized( view, "_transportImage", transportImage );
+			Build.Serialized( view, "_destinationNameText", destinationName );
+			Build.Serialized( view, "_departureTimeText", departureTime );
+			Build.Serialized( view, "_closeButtonObj", closeButton );
+			Build.Serialized( view, "_extraContentsObj", extraContents.gameObject );
 
 			view.departureCountdownPrefab = DepartureParts.CountdownPrefab();
 			view.goButtonPrefab = DepartureParts.GoButtonPrefab();
@@ -62,13 +61,8 @@ namespace Start {
 			return root;
 		}
 
-		/// The parts of the departure view: its row prefabs, and the setting of its private inspector fields.
+		/// The parts of the departure view: its row prefabs.
 		static class DepartureParts {
-			/// Sets a private [SerializeField] field, as the engine's serializer does from the scene.
-			public static void SetSerialized( object target, string field, object value ) {
-				target.GetType().GetField( field, BindingFlags.Instance | BindingFlags.NonPublic ).SetValue( target, value );
-			}
-
 			/// A text of a fixed height, for a row of a vertical layout.
 			public static Text Label( string name, GameObject parent, float height ) {
 				var text = Build.Ui<Text>( name, parent );

@@ -1,6 +1,5 @@
 // The globe view's prefabs (city marker and label, journey strip, cost icon, transport icon, ghost marker, incident
 // pop-up) and the blank art they hold: the child names and components their scripts look up.
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using GameViews.Globe;
@@ -47,9 +46,9 @@ namespace Start {
 			var textCanvas = Build.Ui( "TextCanvas", root );
 			var canvas = textCanvas.AddComponent<Canvas>();
 			canvas.renderMode = RenderMode.WorldSpace;
-			SetSerialized( cityText, "_textCanvas", canvas );
-			SetSerialized( cityText, "_nameText", Build.Ui<Text>( "NameText", textCanvas ) );
-			SetSerialized( cityText, "_infoText", Build.Ui<Text>( "InfoText", textCanvas ) );
+			Build.Serialized( cityText, "_textCanvas", canvas );
+			Build.Serialized( cityText, "_nameText", Build.Ui<Text>( "NameText", textCanvas ) );
+			Build.Serialized( cityText, "_infoText", Build.Ui<Text>( "InfoText", textCanvas ) );
 			return cityText;
 		}
 
@@ -171,11 +170,6 @@ namespace Start {
 				}
 			}
 			return null;
-		}
-
-		/// Sets a private [SerializeField] field, as the inspector does.
-		static void SetSerialized( object target, string field, object value ) {
-			target.GetType().GetField( field, BindingFlags.Instance | BindingFlags.NonPublic ).SetValue( target, value );
 		}
 	}
 }

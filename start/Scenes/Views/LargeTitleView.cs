@@ -26,7 +26,7 @@ namespace Start {
 				text.fontSize = 96;
 				text.alignment = TextAnchor.MiddleCenter;
 				var element = obj.AddComponent<LargeTitleElement>();
-				ViewParts.SetSerialized( element, "_text", text );
+				Build.Serialized( element, "_text", text );
 				return element;
 			}
 		}
