@@ -37,6 +37,11 @@ public class MarketAndSettingsTests {
 		itemView.Release();
 	}
 
+	/// The view of the item in the player's luggage, if it shows.
+	static InventoryItemView InventoryViewOf( GameResources.Items.IItem item ) {
+		return Object.FindObjectsOfType<InventoryItemView>().FirstOrDefault( v => v.item == item );
+	}
+
 	/// Counts the raises of the named events while a test runs.
 	class Heard : IDisposable {
 		readonly Dictionary<string, EventHandler<DynamicEvent.Args>> _handlers = new Dictionary<string, EventHandler<DynamicEvent.Args>>();
@@ -61,22 +66,44 @@ public class MarketAndSettingsTests {
 		try {
 			yield return OpenMarketInParis();
 			var offered = Object.FindObjectsOfType<MarketItemView>();
-			var bought = offered.First( v => v.item.stats.size == 1 );
+			var bought = offered.First( v => v.item.stats.size == 1 && GameRun.player.CarriedQuantityOfItem( v.item ) == 0 );
 			var item = bought.item;
 			var price = GameRun.player.marketForCurrentCity.items.First( m => m.item == item ).price;
-			var casePrice = GameData.Static.markets.PriceOfSuitcaseInMarket( GameRun.player.currentCity );
 			var before = GameRun.player.money;
 			using( var heard = new Heard( "PlayerInventoryModified" ) ) {
-				// The only suitcase on offer is the spare one for sale: it is bought with the item.
-				DropOnSuitcase( bought, marketView.luggageView.ghostSuitcase, new SuitcasePosition( 1, 0 ) );
+				// Into a free place of the case the trip started with.
+				DropOnSuitcase( bought, marketView.luggageView.suitcases[0], new SuitcasePosition( 3, 1 ) );
 				Assert.AreEqual( 1, heard["PlayerInventoryModified"] );
 			}
 			yield return null;
-			Assert.AreEqual( before - price - casePrice, GameRun.player.money );
+			Assert.AreEqual( before - price, GameRun.player.money );
 			Assert.AreEqual( 1, GameRun.player.CarriedQuantityOfItem( item ) );
-			Assert.AreEqual( new SuitcasePosition( 1, 0 ), GameRun.player.suitcases.Single().contents.Single().position );
+			Assert.AreEqual( new SuitcasePosition( 3, 1 ), GameRun.player.suitcases.Single().contents.Single( c => c.item == item ).position );
 			Assert.AreEqual( offered.Length - 1, Object.FindObjectsOfType<MarketItemView>().Length );
-			Assert.AreEqual( 1, Object.FindObjectsOfType<InventoryItemView>().Length );
+			Assert.IsNotNull( InventoryViewOf( item ) );
+		} finally {
+			GameRun.End();
+		}
+	}
+
+	[UnityTest]
+	public IEnumerator LondonsOutfittersPackAFreeItemIntoTheCaseTheTripStartedWith() {
+		try {
+			yield return GameRun.NewTrip();
+			yield return CityRun.ClickIcon( "begin" );
+			yield return CityRun.UntilStoryShown();
+			yield return CityRun.ClickContinue();
+			yield return CityRun.ClickIcon( "pack" );
+			yield return GameRun.Until( () => marketView.isShown && Object.FindObjectsOfType<MarketItemView>().Length > 0, 5f, "the outfitters" );
+			yield return null;
+			var offered = Object.FindObjectsOfType<MarketItemView>().First();
+			var item = offered.item;
+			var before = GameRun.player.money;
+			DropOnSuitcase( offered, marketView.luggageView.suitcases[0], new SuitcasePosition( 3, 1 ) );
+			yield return null;
+			Assert.AreEqual( before, GameRun.player.money );
+			Assert.AreEqual( 1, GameRun.player.CarriedQuantityOfItem( item ) );
+			Assert.AreSame( item, GameRun.player.suitcases.Single().contents.Single( c => c.position == new SuitcasePosition( 3, 1 ) ).item );
 		} finally {
 			GameRun.End();
 		}
@@ -90,18 +117,18 @@ public class MarketAndSettingsTests {
 			var silk = GameResources.Static.itemData.items["bolt_of_silk"];
 			GameRun.player.ObtainItem( silk, 1 );
 			DynamicEvent.Raise( "CityMenuMarketChosen" );
-			yield return GameRun.Until( () => Object.FindObjectsOfType<InventoryItemView>().Length == 1, 5f, "the silk in its suitcase" );
+			yield return GameRun.Until( () => InventoryViewOf( silk ) != null, 5f, "the silk in its suitcase" );
 			yield return null;
 			var salePrice = GameData.Static.markets.SalePriceOfItemInCity( silk, GameRun.player.currentCity );
 			var before = GameRun.player.money;
 			// Let go away from every suitcase: sold.
-			typeof( InventoryItemView ).GetMethod( "SellOrDropItem", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( Object.FindObjectsOfType<InventoryItemView>().Single(), null );
+			typeof( InventoryItemView ).GetMethod( "SellOrDropItem", BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( InventoryViewOf( silk ), null );
 			yield return null;
 			Assert.Greater( salePrice.pence, 0 );
 			Assert.AreEqual( before + salePrice, GameRun.player.money );
 			Assert.AreEqual( 0, GameRun.player.CarriedQuantityOfItem( silk ) );
-			Assert.IsTrue( GameRun.player.suitcases.All( s => s.isEmpty ) );
-			Assert.AreEqual( 0, Object.FindObjectsOfType<InventoryItemView>().Length );
+			Assert.IsFalse( GameRun.player.suitcases.Any( s => s.contents.Any( c => c.item == silk ) ) );
+			Assert.IsNull( InventoryViewOf( silk ) );
 		} finally {
 			GameRun.End();
 		}
@@ -132,16 +159,17 @@ public class MarketAndSettingsTests {
 		try {
 			yield return GameRun.NewTrip();
 			CommandHandlers.HandleCommand( "TeleportTo Paris" );
-			GameRun.player.ObtainItem( GameResources.Static.itemData.items["top_hat"], 1 );
+			var hat = GameResources.Static.itemData.items["top_hat"];
+			GameRun.player.ObtainItem( hat, 1 );
 			DynamicEvent.Raise( "DepartureViewControllerRequestedOpenLuggage" );
-			yield return GameRun.Until( () => Object.FindObjectsOfType<InventoryItemView>().Length == 1, 5f, "the hat in its suitcase" );
+			yield return GameRun.Until( () => InventoryViewOf( hat ) != null, 5f, "the hat in its suitcase" );
 			yield return null;
 			Assert.AreEqual( MarketAndLuggageViewMode.Luggage, marketView.mode );
 			Assert.AreEqual( 0, Object.FindObjectsOfType<MarketItemView>().Length );
 			Assert.AreEqual( 1, marketView.luggageView.suitcases.Count );
 
-			DropOnSuitcase( Object.FindObjectsOfType<InventoryItemView>().Single(), marketView.luggageView.suitcases[0], new SuitcasePosition( 3, 1 ) );
-			Assert.AreEqual( new SuitcasePosition( 3, 1 ), GameRun.player.suitcases.Single().contents.Single().position );
+			DropOnSuitcase( InventoryViewOf( hat ), marketView.luggageView.suitcases[0], new SuitcasePosition( 3, 1 ) );
+			Assert.AreEqual( new SuitcasePosition( 3, 1 ), GameRun.player.suitcases.Single().contents.Single( c => c.item == hat ).position );
 			using( var heard = new Heard( "PlayerLeftMarket" ) ) {
 				Button( marketView.gameObject, "CloseButton" ).onClick.Invoke();
 				Assert.AreEqual( 1, heard["PlayerLeftMarket"] );
@@ -161,12 +189,12 @@ public class MarketAndSettingsTests {
 			var hat = GameResources.Static.itemData.items["top_hat"];
 			GameRun.player.ObtainItem( hat, 1 );
 			DynamicEvent.Raise( "CityMenuMarketChosen" );
-			yield return GameRun.Until( () => Object.FindObjectsOfType<InventoryItemView>().Length == 1, 5f, "the hat in its suitcase" );
+			yield return GameRun.Until( () => InventoryViewOf( hat ) != null, 5f, "the hat in its suitcase" );
 			yield return null;
 			var casePrice = GameData.Static.markets.PriceOfSuitcaseInMarket( GameRun.player.currentCity );
 			var before = GameRun.player.money;
 			var spare = marketView.luggageView.ghostSuitcase;
-			DropOnSuitcase( Object.FindObjectsOfType<InventoryItemView>().Single(), spare, new SuitcasePosition( 0, 1 ) );
+			DropOnSuitcase( InventoryViewOf( hat ), spare, new SuitcasePosition( 0, 1 ) );
 			yield return null;
 			Assert.AreEqual( before - casePrice, GameRun.player.money );
 			Assert.AreEqual( 2, GameRun.player.suitcases.Count );

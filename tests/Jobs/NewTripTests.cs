@@ -1,7 +1,13 @@
-// The start of a trip: a new game is set up in London with the prologue story open.
+// The start of a trip: a new game is set up in London with the prologue story open; London's story then brings the
+// money and the clock, and the boat train leaves that same evening.
 using System.Collections;
 using NUnit.Framework;
+using UnityEngine;
 using UnityEngine.TestTools;
+using GameViews.InfoCard;
+using GameViews.Departure.SubViews;
+using Views = GameViews.Static;
+using Time = Utils.Time;
 
 public class NewTripTests {
 	[UnityTest]
@@ -11,6 +17,32 @@ public class NewTripTests {
 			Assert.AreEqual( "London", GameRun.player.currentCity.name );
 			Assert.IsTrue( GameRun.game.prologueActive );
 			Assert.IsTrue( GameViews.Static.storyView.isShown );
+		} finally {
+			GameRun.End();
+		}
+	}
+
+	[UnityTest]
+	public IEnumerator LondonsStoryShowsTheClockWithTheMoneyAndTheBoatTrainLeavesThatEvening() {
+		try {
+			yield return GameRun.NewTrip();
+			Assert.IsFalse( Views.clockView.isShown );
+			yield return CityRun.ClickIcon( "begin" );
+			yield return CityRun.UntilStoryShown();
+			yield return CityRun.ClickContinue();
+			yield return GameRun.Until( () => GameRun.player.state == Game.Player.PlayerState.City && GameRun.player.journeysAvailableToLeaveNow.Count > 0, 30f, "the boat train" );
+			Assert.IsTrue( Views.clockView.isShown );
+			Assert.AreEqual( "£1,250", ( (Component)Views.clockView ).GetComponent<GameViews.ClockUpdater>().moneyText.text );
+
+			GameRun.game.globeController.SelectCity( GameResources.Static.mapData.cities["Paris"] );
+			yield return null;
+			( (Component)Views.infoCardView ).GetComponentInChildren<EmbarkCardView>().gameObject.FindChildWithName( "EmbarkButton" ).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			yield return null;
+			( (Component)Views.departureView ).GetComponentInChildren<GoButton>().GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Assert.AreEqual( Time.ForDaysHoursAndMinutes( 1, 21, 0 ), GameRun.player.activeJourney.startTime );
+			// The first ticket counts towards what the trip has spent.
+			Assert.AreEqual( GameData.MoneyValue.ForPounds( 1250 ) - GameRun.player.money, GameRun.player.amountSpentOnTrip );
+			Assert.Greater( GameRun.player.amountSpentOnTrip.pence, 0 );
 		} finally {
 			GameRun.End();
 		}

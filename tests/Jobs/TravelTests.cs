@@ -134,13 +134,15 @@ public class TravelTests {
 	}
 
 	[UnityTest]
-	public IEnumerator AttendingToFoggThanksAndUsesTheDay() {
+	public IEnumerator AttendingToFoggThanksRestoresHimAndUsesTheDay() {
 		try {
 			yield return ReadyToLeaveLondon();
 			yield return Depart( "Paris" );
+			Command( "SetHealth 50" );
 			DynamicEvent.Raise( "TravelMenuAttendToFoggChosen" );
 			yield return null;
 			Assert.AreEqual( "Thank you, Passepartout. That is much better.", ShownFoggBubble().GetComponentInChildren<Text>().text );
+			Assert.AreEqual( 55, GameRun.player.health );
 			Assert.IsTrue( GameRun.player.activeJourney.performedPassDayActivity );
 		} finally {
 			GameRun.End();
@@ -183,10 +185,18 @@ public class TravelTests {
 		try {
 			yield return ReadyToLeaveLondon();
 			yield return Depart( "Paris" );
+			yield return ContinueStoriesUntil( () => GameRun.player.activeJourney.seenDepartureContent && !GameRun.gameController.storyIsInProgress, 60f, "the end of the departure story" );
 			DynamicEvent.Raise( "TravelMenuNewspaperChosen" );
 			yield return null;
 			Assert.IsTrue( Views.storyView.isShown );
 			Assert.AreEqual( ":read_newspaper", GameRun.game.story.state.LatestChunk.entryStitchFullName );
+			// The paper's title and its headline about the next city each take the style named before them.
+			StoryHeadingElement[] headings = null;
+			yield return GameRun.Until( () => ( headings = UnityEngine.Object.FindObjectsOfType<StoryHeadingElement>() ).Length == 2, 10f, "the headings" );
+			Assert.AreEqual( "NewspaperTitle(Clone)", headings[0].name );
+			Assert.AreEqual( "THE MORNING COURIER", headings[0].textComponent.text );
+			Assert.AreEqual( "NewspaperHeadline(Clone)", headings[1].name );
+			StringAssert.StartsWith( "PARIS ", headings[1].textComponent.text );
 		} finally {
 			GameRun.End();
 		}
@@ -228,7 +238,7 @@ public class TravelTests {
 		}, seconds, what );
 	}
 
-	/// A new trip with London explored (after the debug command given, if any), up to the morning the boat
+	/// A new trip with London explored (after the debug command given, if any), up to the evening the boat
 	/// train can be boarded.
 	static IEnumerator ReadyToLeaveLondon( string command = null ) {
 		yield return GameRun.NewTrip();
@@ -236,7 +246,7 @@ public class TravelTests {
 			Command( command );
 		}
 		DynamicEvent.Raise( "CityMenuExploreChosen" );
-		yield return ContinueStoriesUntil( () => GameRun.player.journeysAvailableToLeaveNow.Count > 0, 300f, "the boat train" );
+		yield return ContinueStoriesUntil( () => GameRun.player.storyContentSeenForExplore && GameRun.player.journeysAvailableToLeaveNow.Count > 0, 300f, "the boat train" );
 	}
 
 	/// Teleports to the city (a debug command) and explores it.

@@ -289,8 +289,8 @@ public class DataRulesTests {
 		// leaves between 8 and 14 and arrives between 17 and 19.
 		Assert.That( Journey( "ParisLisbon" ).info.departureTime.hours, Is.InRange( 16, 21 ) );
 		Assert.That( Journey( "ParisLisbon" ).info.arrivalTime.hours, Is.InRange( 7, 12 ) );
-		Assert.That( Journey( "LondonParis" ).info.departureTime.hours, Is.InRange( 8, 14 ) );
-		Assert.That( Journey( "LondonParis" ).info.arrivalTime.hours, Is.InRange( 17, 19 ) );
+		Assert.That( LoadJourney().info.departureTime.hours, Is.InRange( 8, 14 ) );
+		Assert.That( LoadJourney().info.arrivalTime.hours, Is.InRange( 17, 19 ) );
 		// A flexibly timed journey keeps to the latest hour of each window.
 		var latest = new Dictionary<string, int> { { "late", 22 }, { "early", 9 }, { "evening", 21 }, { "afternoon", 18 }, { "lateafternoon", 18 }, { "midday", 16 }, { "morning", 12 }, { "0", 19 } };
 		foreach( var word in latest ) {
