@@ -53,6 +53,8 @@ namespace Start {
 					}
 				}
 			}
+			// The engine saves the player's preferences on quit; so does the run's end.
+			PlayerPrefs.Save();
 			return 0;
 		}
 

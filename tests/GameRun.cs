@@ -63,6 +63,8 @@ public static class GameRun {
 	/// Unloads the Game scene at the end of a test.
 	public static void End() {
 		Time.timeScale = 1f;
+		// The game's delayed actions run on an object kept across scene loads: they end with the test's game.
+		UnityEngine.Object.Destroy( GameObject.Find( "Coroutine Helper" ) );
 		if( SceneManager.GetSceneByName( "Game" ).isLoaded ) {
 			SceneManager.UnloadSceneAsync( "Game" );
 		}

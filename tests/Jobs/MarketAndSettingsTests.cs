@@ -268,20 +268,79 @@ public class MarketAndSettingsTests {
 	}
 
 	[UnityTest]
-	public IEnumerator TheGraphicsPanelAppliesAndGoesBack() {
+	public IEnumerator TheVolumeIsRememberedInTheNextRun() {
 		try {
 			yield return OpenSettings();
-			var panel = settingsView.subviews.Single();
-			Button( settingsView.gameObject, "GraphicsButton" ).onClick.Invoke();
-			Assert.IsTrue( panel.isShown );
+			SettingsSlider( "VolumeSlider" ).value = 0.4f;
+			// The engine quits, then the next run reads the player's preferences from their file.
+			Application.Quit();
+			GameRun.End();
+			yield return null;
+			typeof( PlayerPrefs ).GetField( "s_Values", BindingFlags.NonPublic | BindingFlags.Static ).SetValue( null, null );
+			yield return OpenSettings();
+			Assert.AreEqual( 0.4f, SettingsSlider( "VolumeSlider" ).value );
+		} finally {
+			EngineLoop.quitRequested = false;
+			PlayerPrefs.SetFloat( Game.Audio.GameAudio.kAudioVolumePlayerPrefName, 1f );
+			AudioListener.volume = 1f;
+			GameRun.End();
+		}
+	}
+
+	[UnityTest]
+	public IEnumerator TheQuitItemEndsTheProgram() {
+		try {
+			yield return OpenSettings();
+			Button( settingsView.gameObject, "QuitButton" ).onClick.Invoke();
+			Assert.IsTrue( EngineLoop.quitRequested );
+		} finally {
+			EngineLoop.quitRequested = false;
+			GameRun.End();
+		}
+	}
+
+	/// The graphics panel opened from the game menu.
+	static GameObject OpenGraphics() {
+		Button( settingsView.gameObject, "GraphicsButton" ).onClick.Invoke();
+		return settingsView.subviews.Single().gameObject;
+	}
+
+	[UnityTest]
+	public IEnumerator TheGraphicsPanelAppliesItsSettings() {
+		try {
+			yield return OpenSettings();
+			var panel = OpenGraphics();
+			Button( panel, "PreviousResolutionButton" ).onClick.Invoke();
+			Button( panel, "VSyncButton" ).onClick.Invoke();
+			Assert.AreEqual( "1600 x 900 @ 60Hz", GameObject.Find( "ResolutionSetting" ).FindChildWithName( "ValueText" ).GetComponent<Text>().text );
 			using( var heard = new Heard( "GraphicsSettingsChanged" ) ) {
-				Button( panel.gameObject, "ApplyButton" ).onClick.Invoke();
+				Button( panel, "ApplyButton" ).onClick.Invoke();
 				Assert.AreEqual( 1, heard["GraphicsSettingsChanged"] );
 			}
-			Button( panel.gameObject, "CloseButton" ).onClick.Invoke();
-			Assert.IsFalse( panel.isShown );
-			yield return null;
+			Assert.AreEqual( 1600, Screen.currentResolution.width );
+			Assert.AreEqual( 0, QualitySettings.vSyncCount );
+			Button( panel, "FullScreenButton" ).onClick.Invoke();
+			Button( panel, "ApplyButton" ).onClick.Invoke();
+			Assert.IsFalse( Screen.fullScreen );
 		} finally {
+			Screen.SetResolution( 1920, 1080, true, 60 );
+			QualitySettings.vSyncCount = 1;
+			GameRun.End();
+		}
+	}
+
+	[UnityTest]
+	public IEnumerator BackDropsTheGraphicsChanges() {
+		try {
+			yield return OpenSettings();
+			var panel = OpenGraphics();
+			Button( panel, "PreviousResolutionButton" ).onClick.Invoke();
+			Button( panel, "CloseButton" ).onClick.Invoke();
+			Assert.IsFalse( panel.GetComponent<GameViews.Settings.Impl.SettingsSubview>().isShown );
+			Button( OpenGraphics(), "ApplyButton" ).onClick.Invoke();
+			Assert.AreEqual( 1920, Screen.currentResolution.width );
+		} finally {
+			Screen.SetResolution( 1920, 1080, true, 60 );
 			GameRun.End();
 		}
 	}

@@ -113,19 +113,6 @@ public class TripTests {
 		}
 	}
 
-	/// Exiting asks the engine to quit.
-	[UnityTest]
-	public IEnumerator ExitingQuitsTheProgram() {
-		try {
-			yield return GameRun.NewTrip();
-			( (Game.Game)GameRun.game ).Exit();
-			Assert.IsTrue( EngineLoop.quitRequested );
-		} finally {
-			EngineLoop.quitRequested = false;
-			GameRun.End();
-		}
-	}
-
 	/// Lines typed at the console reach their commands: a teleport, a sum of money and a day skipped.
 	[UnityTest]
 	public IEnumerator ConsoleCommandsReachTheGame() {

@@ -73,6 +73,7 @@ namespace Game.Audio
             _audioscapeController = gameObject.FindChildWithName("Audioscapes").GetComponent<AudioscapeController>();
             _stingController = gameObject.FindChildWithName("Stings").GetComponent<StingController>();
             _sfxController = gameObject.FindChildWithName("SFX").GetComponent<SFXController>();
+            settingsVolumeSlider = PlayerPrefs.GetFloat(kAudioVolumePlayerPrefName, 1f);
         }
 
         void Update()

@@ -1,8 +1,8 @@
 // The settings. The outer object holds the canvas; the inner one, of the same name, is the view, with the settings
 // cog (shown by the game once the trip is under way; it opens the menu) and the animated menu "SettingsMenu": the
-// last-saved time, the volume, text speed and scroll sensitivity sliders, the close, credits and reset buttons, and
-// the button that opens the graphics panel. The panel (a subview) holds its Apply button at
-// ScrollContents/Contents/ApplyButton; the game has no graphics setting of its own to put on it.
+// last-saved time, the volume, text speed and scroll sensitivity sliders, the close, credits, reset and quit buttons,
+// and the button that opens the graphics panel. The panel (a subview) holds the resolution, full-screen and vsync
+// settings, each with its buttons and its value's text, above its Apply button at ScrollContents/Contents/ApplyButton.
 using UnityEngine;
 using UnityEngine.UI;
 using GameViews.Settings;
@@ -46,6 +46,8 @@ namespace Start {
 			var graphicsButton = ViewParts.ButtonObj( "GraphicsButton", items, "GRAPHICS" );
 			var creditsButton = ViewParts.ButtonObj( "CreditsButton", items, "CREDITS" );
 			var resetButton = ViewParts.ButtonObj( "ResetButton", items, "RESTART TRIP" );
+			var quitButton = ViewParts.ButtonObj( "QuitButton", items, "QUIT" );
+			quitButton.onClick.AddListener( () => ( (global::Game.Game)global::Game.Static.game ).Exit() );
 			var closeButton = ViewParts.ButtonObj( "CloseButton", items, "CLOSE" );
 
 			var graphics = SettingsParts.GraphicsPanel( menu );
@@ -81,6 +83,16 @@ namespace Start {
 				return new SliderParts<T> { script = row.AddComponent<T>(), slider = slider };
 			}
 
+			/// A caption and a child "ValueText", with the graphics setting's script on the row.
+			static T GraphicsRow<T>( string name, GameObject parent, string caption ) where T : Component {
+				var row = Build.Ui( name, parent );
+				ViewParts.Size( row, 460f, 50f );
+				row.AddComponent<LayoutElement>().preferredHeight = 50f;
+				ViewParts.Label( "Caption", row, caption );
+				ViewParts.Label( "ValueText", row, "" );
+				return row.AddComponent<T>();
+			}
+
 			/// The graphics panel: hidden (transparent, so it switches itself off as it wakes) until opened.
 			public static SettingsSubview GraphicsPanel( GameObject menu ) {
 				var panel = Build.Ui( "GraphicsSettings", menu );
@@ -92,8 +104,20 @@ namespace Start {
 				var contents = Build.Ui( "Contents", scrollContents );
 				ViewParts.Fill( contents );
 				contents.AddComponent<VerticalLayoutGroup>().childForceExpandHeight = false;
+				var resolution = GraphicsRow<ResolutionSetting>( "ResolutionSetting", contents, "RESOLUTION" );
+				ViewParts.ButtonObj( "PreviousResolutionButton", resolution.gameObject, "<" ).onClick.AddListener( resolution.OnPreviousClicked );
+				ViewParts.ButtonObj( "NextResolutionButton", resolution.gameObject, ">" ).onClick.AddListener( resolution.OnNextClicked );
+				var fullScreen = GraphicsRow<FullScreenSetting>( "FullScreenSetting", contents, "FULL SCREEN" );
+				ViewParts.ButtonObj( "FullScreenButton", fullScreen.gameObject, "CHANGE" ).onClick.AddListener( fullScreen.OnToggleClicked );
+				var vSync = GraphicsRow<VSyncSetting>( "VSyncSetting", contents, "VSYNC" );
+				ViewParts.ButtonObj( "VSyncButton", vSync.gameObject, "CHANGE" ).onClick.AddListener( vSync.OnToggleClicked );
 				var apply = ViewParts.ButtonObj( "ApplyButton", contents, "APPLY" );
 				var applyChanges = apply.gameObject.AddComponent<ApplyGraphicsChanges>();
+				applyChanges.graphicsSettings = new[] {
+					new IApplyableGraphicsSettingsContainer { Result = resolution },
+					new IApplyableGraphicsSettingsContainer { Result = fullScreen },
+					new IApplyableGraphicsSettingsContainer { Result = vSync }
+				};
 				apply.onClick.AddListener( applyChanges.Apply );
 				var close = ViewParts.ButtonObj( "CloseButton", panel, "BACK" );
 				ViewParts.Place( close.gameObject, Vector2.zero, Vector2.zero, Vector2.zero, new Vector2( 120f, 40f ) );
