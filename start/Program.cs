@@ -1,6 +1,6 @@
 // The program: the host's part. It registers the game's scenes (built in code), loads SplashScreen and runs
 // frames, paced in real time (--unpaced runs them as fast as they go), until Application.Quit or until its
-// standard input has ended. Each line typed is handed to the in-game console once the game is set up.
+// standard input has ended. Each line typed is handed to the in-game console once the game is set up, one a frame.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -30,16 +30,9 @@ namespace Start {
 			double simulated = 0;
 			int settleFrames = -1;
 			while( !EngineLoop.quitRequested && settleFrames != 0 ) {
-				if( isGameReady ) {
-					string line;
-					while( lines.TryTake( out line ) ) {
-						Console.WriteLine( "> " + line );
-						CommandHandlers.HandleCommand( line );
-					}
-					// Once the input has ended and all it held was handed on, a second of frames lets it take effect.
-					if( lines.IsCompleted && settleFrames < 0 ) {
-						settleFrames = (int)( 1f / EngineLoop.frameStep );
-					}
+				// Once the input has ended and all it held was handed on, a second of frames lets it take effect.
+				if( HandOnLine( lines ) && lines.IsCompleted && settleFrames < 0 ) {
+					settleFrames = (int)( 1f / EngineLoop.frameStep );
 				}
 				EngineLoop.RunFrame();
 				if( settleFrames > 0 ) {
@@ -54,6 +47,20 @@ namespace Start {
 				}
 			}
 			return 0;
+		}
+
+		/// Once the game is set up, hands the next line to the console, and tells whether the game was set up. One line a
+		/// frame: a line that reloads the game takes effect on the next frame, so the line after it waits for the new game.
+		public static bool HandOnLine( BlockingCollection<string> lines ) {
+			if( !isGameReady ) {
+				return false;
+			}
+			string line;
+			if( lines.TryTake( out line ) ) {
+				Console.WriteLine( "> " + line );
+				CommandHandlers.HandleCommand( line );
+			}
+			return true;
 		}
 
 		static bool isGameReady {

@@ -1,5 +1,7 @@
-// Helpers the scene builders share: objects, UI objects, prefabs and the plain animator controllers.
+// Helpers the scene builders share: objects, UI objects, pointer triggers, prefabs and the plain animator controllers.
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace Start {
 	public static class Build {
@@ -43,6 +45,23 @@ namespace Start {
 		/// A UI object with component T.
 		public static T Ui<T>( string name, GameObject parent ) where T : Component {
 			return Ui( name, parent ).AddComponent<T>();
+		}
+
+		/// An entry of obj's EventTrigger (added with the first entry): call runs when the pointer event id reaches obj.
+		public static void Trigger( GameObject obj, EventTriggerType id, UnityAction call ) {
+			var trigger = obj.GetComponent<EventTrigger>();
+			if( trigger == null ) {
+				trigger = obj.AddComponent<EventTrigger>();
+			}
+			var entry = new EventTrigger.Entry { eventID = id };
+			entry.callback.AddListener( call.Call );
+			trigger.triggers.Add( entry );
+		}
+
+		// The entry's listener drops the event data, as the scene's entries call methods without arguments. Its target
+		// is call, so in a prefab's clone it calls the clone's method.
+		static void Call( this UnityAction call, BaseEventData eventData ) {
+			call();
 		}
 
 		/// A prefab: an object under the scene's inactive holder, so it never runs; its clones do.

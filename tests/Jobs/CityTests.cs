@@ -1,11 +1,13 @@
 // The jobs of a city: exploring, reading a story and choosing, finishing a story section, the hotel, sleeping
-// rough, the bank and begging, skipping an hour and the clues a story gives. Each is driven by the button or
-// event the UI uses, from a new trip past the prologue (other cities are reached with the debug command TeleportTo).
+// rough, the bank and begging, skipping an hour and its hint under the pointer, the menu icons' tint under the
+// pointer and the clues a story gives. Each is driven by the button, pointer or event the UI uses, from a new trip
+// past the prologue (other cities are reached with the debug command TeleportTo).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using NUnit.Framework;
+using UnityEngine.EventSystems;
 using UnityEngine.TestTools;
 using UnityEngine.UI;
 using Game.Player;
@@ -154,6 +156,40 @@ public class CityTests {
 			Assert.AreEqual( target, CityRun.clock.LayerCompletionTime( ClockLayer.ClockTapSkip ) );
 			yield return GameRun.Until( () => heard.Has( "PlayerSkippedClock" ), 10f, "the skip" );
 			Assert.AreEqual( target.hours, CityRun.clock.currentTime.hours );
+		} finally {
+			GameRun.End();
+		}
+	}
+
+	[UnityTest]
+	public IEnumerator ThePointerOnTheClockShowsTheHourHint() {
+		try {
+			yield return CityRun.NewTripIn( "Paris" );
+			var button = Object.FindObjectsOfType<GameViews.ClockUpdater>()[ 0 ].clockView.button.gameObject;
+			var hint = Object.FindObjectsOfType<TimeFastForwardShowHideController>()[ 0 ];
+			foreach( var handler in button.GetComponents<IPointerEnterHandler>() ) {
+				handler.OnPointerEnter( new PointerEventData( EventSystem.current ) );
+			}
+			Assert.IsTrue( hint.isShown );
+			foreach( var handler in button.GetComponents<IPointerExitHandler>() ) {
+				handler.OnPointerExit( new PointerEventData( EventSystem.current ) );
+			}
+			Assert.IsFalse( hint.isShown );
+		} finally {
+			GameRun.End();
+		}
+	}
+
+	[UnityTest]
+	public IEnumerator ThePointerOnACityIconLightsItUp() {
+		try {
+			yield return GameRun.NewTrip();
+			Icon icon = null;
+			yield return GameRun.Until( () => ( icon = Object.FindObjectsOfType<Icon>().FirstOrDefault( i => i.available && i.fadeAlpha > 0.9f ) ) != null, 30f, "an icon" );
+			foreach( var handler in icon.GetComponents<IPointerEnterHandler>() ) {
+				handler.OnPointerEnter( new PointerEventData( EventSystem.current ) );
+			}
+			yield return GameRun.Until( () => icon.hoverColorIntensityTween.currentValue == 1f, 1f, "the icon's hover tint" );
 		} finally {
 			GameRun.End();
 		}

@@ -1,6 +1,7 @@
 // The trip as a whole: the prologue played to its end, saving and continuing, reverting, restarting, exiting
 // and the debug console.
 using System.Collections;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using NUnit.Framework;
@@ -138,6 +139,24 @@ public class TripTests {
 			Assert.AreEqual( "Paris", GameRun.player.currentCity.name );
 			Assert.AreEqual( 777, GameRun.player.money.pounds );
 			yield return GameRun.Until( () => GameRun.player.dayNumber == day + 1, 60f, "the next day" );
+		} finally {
+			GameRun.End();
+		}
+	}
+
+	/// Lines piped in are handed on as the program hands them: the line after a reset runs on the new game. (ResetGame,
+	/// unlike the restarts, leaves the seed as a new trip has it, for the tests after this one.)
+	[UnityTest]
+	public IEnumerator ALineTypedAfterAResetRunsOnTheNewGame() {
+		try {
+			yield return GameRun.NewTrip();
+			var lines = new BlockingCollection<string> { "ResetGame", "SetMoney 1234" };
+			while( lines.Count > 0 ) {
+				Start.Program.HandOnLine( lines );
+				yield return null;
+			}
+			Assert.IsTrue( GameRun.game.prologueActive );
+			Assert.AreEqual( 1234, GameRun.player.money.pounds );
 		} finally {
 			GameRun.End();
 		}

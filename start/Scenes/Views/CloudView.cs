@@ -3,6 +3,7 @@
 // picture and the event its click raises.
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using GameViews.Cloud;
 using CloudEvents = GameViews.Cloud.Constants;
 
@@ -80,7 +81,8 @@ namespace Start {
 				return cloud;
 			}
 
-			/// An icon: a background image, the icon's picture, its name and a subtitle; a click raises its event.
+			/// An icon: a background image, the icon's picture, its name and a subtitle; a click raises its event, and the
+			/// pointer over it or pressing it tints it.
 			public static GameObject IconPrefab() {
 				var icon = Build.Prefab( "Icon", true );
 				( (RectTransform)icon.transform ).sizeDelta = new Vector2( 120f, 120f );
@@ -90,6 +92,10 @@ namespace Start {
 				Build.Ui<Text>( "Subtitle", icon );
 				var script = icon.AddComponent<global::GameViews.Cloud.Icon>();
 				icon.AddComponent<Button>().onClick.AddListener( script.OnClicked );
+				Build.Trigger( icon, EventTriggerType.PointerEnter, script.OnHoverIn );
+				Build.Trigger( icon, EventTriggerType.PointerExit, script.OnHoverOut );
+				Build.Trigger( icon, EventTriggerType.PointerDown, script.OnDown );
+				Build.Trigger( icon, EventTriggerType.PointerUp, script.OnUp );
 				return icon;
 			}
 

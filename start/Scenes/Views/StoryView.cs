@@ -2,6 +2,7 @@
 // those elements. The view and its contents script sit on the top object; the panel is found by name below it.
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using GameViews.Story;
 
 namespace Start {
@@ -159,6 +160,10 @@ namespace Start {
 				dark.pressedColor = new Color( 0.3f, 0.3f, 0.3f, 1f );
 				element.darkColors = dark;
 				button.AddComponent<Button>().onClick.AddListener( element.OnClicked );
+				Build.Trigger( button, EventTriggerType.PointerEnter, element.OnEnter );
+				Build.Trigger( button, EventTriggerType.PointerExit, element.OnExit );
+				Build.Trigger( button, EventTriggerType.PointerDown, element.OnDown );
+				Build.Trigger( button, EventTriggerType.PointerUp, element.OnUp );
 				return element;
 			}
 

@@ -133,11 +133,11 @@ namespace UnityEngine {
 				return map.TryGetValue( value, out mapped ) ? mapped : value;
 			}
 			if( value is Delegate ) {
-				// A listener on an object of the cloned tree calls that object's clone.
+				// A listener on an object of the cloned tree calls that object's clone, also through a listener that calls it.
 				Delegate result = null;
 				foreach( var single in ( (Delegate)value ).GetInvocationList() ) {
-					object target;
-					result = Delegate.Combine( result, single.Target is Object && map.TryGetValue( single.Target, out target )
+					object target = single.Target is Delegate ? CopyValue( single.Target, map, depth ) : null;
+					result = Delegate.Combine( result, target != null || single.Target is Object && map.TryGetValue( single.Target, out target )
 						? Delegate.CreateDelegate( type, target, single.Method ) : single );
 				}
 				return result;

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine's EventSystem, its event data and EventTrigger (UnityEngine.EventSystems). No pointer is attached, so raycasts find nothing.
+// Stand-in for the Unity engine's EventSystem, its event data and EventTrigger (UnityEngine.EventSystems). No pointer is attached, so raycasts find nothing; an EventTrigger runs its entries on the pointer events sent to its object.
 using System.Collections.Generic;
+using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems {
 	public class EventSystem : UIBehaviour {
@@ -70,7 +71,30 @@ namespace UnityEngine.EventSystems {
 		public GameObject gameObject { get; set; }
 	}
 
-	// No pointer events arrive, so it never fires; it stands as a component only.
-	public class EventTrigger : MonoBehaviour {
+	public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3 }
+
+	// Each entry's callback is called with the event data of the pointer events of its kind.
+	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler {
+		public class TriggerEvent : UnityEvent<BaseEventData> {}
+
+		public class Entry {
+			public EventTriggerType eventID;
+			public TriggerEvent callback = new TriggerEvent();
+		}
+
+		public List<Entry> triggers = new List<Entry>();
+
+		void Execute( EventTriggerType id, BaseEventData eventData ) {
+			foreach( var entry in triggers ) {
+				if( entry.eventID == id ) {
+					entry.callback.Invoke( eventData );
+				}
+			}
+		}
+
+		public virtual void OnPointerEnter( PointerEventData eventData ) { Execute( EventTriggerType.PointerEnter, eventData ); }
+		public virtual void OnPointerExit( PointerEventData eventData ) { Execute( EventTriggerType.PointerExit, eventData ); }
+		public virtual void OnPointerDown( PointerEventData eventData ) { Execute( EventTriggerType.PointerDown, eventData ); }
+		public virtual void OnPointerUp( PointerEventData eventData ) { Execute( EventTriggerType.PointerUp, eventData ); }
 	}
 }
