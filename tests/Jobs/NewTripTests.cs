@@ -1,5 +1,5 @@
-// The start of a trip: a new game is set up in London with the prologue story open; London's story then brings the
-// money and the clock, and the boat train leaves that same evening.
+// The start of a trip: a new game is set up in London with the prologue story open; the prologue brings the money,
+// London's story the clock, and the boat train leaves that same evening.
 using System.Collections;
 using NUnit.Framework;
 using UnityEngine;
@@ -23,11 +23,16 @@ public class NewTripTests {
 	}
 
 	[UnityTest]
-	public IEnumerator LondonsStoryShowsTheClockWithTheMoneyAndTheBoatTrainLeavesThatEvening() {
+	public IEnumerator AfterThePrologueLondonsStoryShowsTheClockAndTheBoatTrainLeavesThatEvening() {
 		try {
-			yield return GameRun.NewTrip();
-			Assert.IsFalse( Views.clockView.isShown );
+			yield return GameRun.NewTrip( skipPrologue: false );
+			yield return GameRun.PlayStoryToItsEnd();
+			Assert.AreEqual( GameData.MoneyValue.ForPounds( 1250 ), GameData.Static.gameData.money.GetCurrentAvailableCash() );
+			// Once the camera has come down on London, a click on it opens the city menu.
+			yield return new WaitForSeconds( 25f );
+			TripRun.ClickOnGlobe( Views.globeView.cityManager.GetCityWithName( "London" ).GetGameObject().transform.position );
 			yield return CityRun.ClickIcon( "begin" );
+			Assert.IsFalse( Views.clockView.isShown );
 			yield return CityRun.UntilStoryShown();
 			yield return CityRun.ClickContinue();
 			yield return GameRun.Until( () => GameRun.player.state == Game.Player.PlayerState.City && GameRun.player.journeysAvailableToLeaveNow.Count > 0, 30f, "the boat train" );
