@@ -206,6 +206,23 @@ public class MarketAndSettingsTests {
 		}
 	}
 
+	[UnityTest]
+	public IEnumerator ClickingTheSecondSuitcaseScrollsTheRowToIt() {
+		try {
+			yield return OpenMarketInParis();
+			var content = marketView.luggageView.positionTween.content;
+			var second = marketView.luggageView.suitcases[1];
+			var target = -second.rectTransform.localPosition.x;
+			Assert.AreNotEqual( target, content.localPosition.x );
+			foreach( var handler in second.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>() ) {
+				handler.OnPointerClick( new UnityEngine.EventSystems.PointerEventData( UnityEngine.EventSystems.EventSystem.current ) );
+			}
+			yield return GameRun.Until( () => content.localPosition.x == target, 2f, "the row scrolled to the second suitcase" );
+		} finally {
+			GameRun.End();
+		}
+	}
+
 	static GameViews.Settings.SettingsView settingsView { get { return (GameViews.Settings.SettingsView)GameViews.Static.settingsView; } }
 
 	/// A trip with the game menu opened by its cog.

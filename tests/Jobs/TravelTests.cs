@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using NUnit.Framework;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.TestTools;
 using GameViews.BottomNav;
@@ -112,16 +113,19 @@ public class TravelTests {
 			int days = GameRun.player.DaysUntilNextSailingOf( journey );
 			var money = GameRun.player.money;
 			GameRun.game.globeController.SelectCity( City( "London" ) );
+			FoggSpeechBubbleView bubble = null;
 			FoggSpeechBubbleBribeButtonView bribe = null;
 			yield return GameRun.Until( () => {
-				var bubble = ShownFoggBubble();
+				bubble = ShownFoggBubble();
 				bribe = bubble != null ? Find<FoggSpeechBubbleBribeButtonView>( bubble ) : null;
 				var next = bubble != null ? Find<FoggSpeechBubbleButtonView>( bubble ) : null;
 				if( bribe == null && next != null ) {
+					PressOn( bubble );
 					Click( next.gameObject );
 				}
 				return bribe != null;
 			}, 10f, "Fogg's offers of a bribe" );
+			PressOn( bubble );
 			Click( bribe.gameObject );
 			yield return null;
 			Assert.AreEqual( money - GameData.Static.gameData.journeyData.BribeCostAfterItemsForJourney( journey, bribe.days ), GameRun.player.money );
@@ -266,6 +270,15 @@ public class TravelTests {
 
 	static void Command( string line ) {
 		Opencoding.CommandHandlerSystem.CommandHandlers.HandleCommand( line );
+	}
+
+	/// The mouse pressed with the pointer over the bubble, as before a click on its button: the bubble stays.
+	static void PressOn( FoggSpeechBubbleView bubble ) {
+		foreach( var handler in bubble.GetComponents<IPointerEnterHandler>() ) {
+			handler.OnPointerEnter( new PointerEventData( EventSystem.current ) );
+		}
+		DynamicEvent.Raise( Game.UserInput.Constants.kEvent_UserAnyHeldMouse_Begin );
+		Assert.AreSame( bubble, ShownFoggBubble() );
 	}
 
 	/// Fogg's speech bubble on show, if any.

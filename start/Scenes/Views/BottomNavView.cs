@@ -2,6 +2,7 @@
 // where his speech bubbles appear (made from the bubble prefab, with its plain and bribe button prefabs).
 // ViewParts, at the end, holds the UI pieces the views of this set share.
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using GameViews.BottomNav;
 
@@ -74,6 +75,9 @@ namespace Start {
 				colors.highlightedColor = new Color( 0.95f, 0.95f, 0.95f, 1f );
 				view.marketViewOpenColors = colors;
 				button.onClick.AddListener( view.OnClick );
+				// While the pointer is over the bubble, a press doesn't clear it.
+				Build.Trigger( bubble, EventTriggerType.PointerEnter, view.OnEnter );
+				Build.Trigger( bubble, EventTriggerType.PointerExit, view.OnExit );
 				return view;
 			}
 

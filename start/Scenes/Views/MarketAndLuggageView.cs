@@ -4,6 +4,7 @@
 // layer where all item views and their labels sit, and the slot that follows the mouse. The prefabs the parts make
 // items, labels, slots, rows and suitcases from are held by the AssetDatabase.
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using GameViews.Item;
 using GameViews.Luggage;
@@ -220,6 +221,7 @@ namespace Start {
 				view.emptyHoveredView = emptyHovered;
 				view.ghostIdleView = ghostIdle;
 				view.ghostHoveredView = ghostHovered;
+				Build.Trigger( obj, EventTriggerType.PointerClick, view.OnPointerClick );
 				return view;
 			}
 

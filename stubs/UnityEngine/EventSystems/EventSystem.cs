@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's EventSystem, its event data and EventTrigger (UnityEngine.EventSystems). No pointer is attached, so raycasts find nothing; an EventTrigger runs its entries on the pointer events sent to its object.
+// Stand-in for the Unity engine's EventSystem, its event data and EventTrigger (UnityEngine.EventSystems). No pointer is attached, so raycasts find nothing; an EventTrigger runs its entries on the pointer events (enter, exit, down, up, click) sent to its object.
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -71,10 +71,10 @@ namespace UnityEngine.EventSystems {
 		public GameObject gameObject { get; set; }
 	}
 
-	public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3 }
+	public enum EventTriggerType { PointerEnter = 0, PointerExit = 1, PointerDown = 2, PointerUp = 3, PointerClick = 4 }
 
 	// Each entry's callback is called with the event data of the pointer events of its kind.
-	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler {
+	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler {
 		public class TriggerEvent : UnityEvent<BaseEventData> {}
 
 		public class Entry {
@@ -96,5 +96,6 @@ namespace UnityEngine.EventSystems {
 		public virtual void OnPointerExit( PointerEventData eventData ) { Execute( EventTriggerType.PointerExit, eventData ); }
 		public virtual void OnPointerDown( PointerEventData eventData ) { Execute( EventTriggerType.PointerDown, eventData ); }
 		public virtual void OnPointerUp( PointerEventData eventData ) { Execute( EventTriggerType.PointerUp, eventData ); }
+		public virtual void OnPointerClick( PointerEventData eventData ) { Execute( EventTriggerType.PointerClick, eventData ); }
 	}
 }
