@@ -40,6 +40,7 @@ public class Conversation : IConversation
 	int _numberOfExchanges;
 	IList<ConversationTopic> _NPCDialogueResponses;
 	DynamicEventHelper _eventHelper = new DynamicEventHelper();
+	static Conversation _currentConversation;
 
 	public Conversation(ICastMember character, ActiveJourney activeJourney)
 	{
@@ -60,6 +61,10 @@ public class Conversation : IConversation
 		// to the character.
 		_player.RecordHaveSpokenToCharacter(_character);
 
+		if (_currentConversation != null) {
+			_currentConversation.OnDestroy();
+		}
+		_currentConversation = this;
 		SetUpGameEvents();
 
 		// The destination city is seeded as the first mentioned city. Non-Fogg items therefore
@@ -93,7 +98,7 @@ public class Conversation : IConversation
 
 	/// <summary>
 	/// Unity only calls OnDestroy on components. This class implements no Unity base, so listener
-	/// removal happens only if something calls this method explicitly.
+	/// removal happens when the next conversation is opened, or if something calls this method explicitly.
 	/// </summary>
 	void OnDestroy()
 	{
