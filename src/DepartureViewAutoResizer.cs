@@ -8,7 +8,7 @@ using Maths = Utils.Maths;
 /// </summary>
 public class DepartureViewAutoResizer : MonoBehaviour
 {
-	public float moveSpeed = 0.25f;
+	public float moveSpeed = 500f;
 	public VerticalLayoutGroup extraContents;
 
 	RectTransform ourTransform;
@@ -41,9 +41,9 @@ public class DepartureViewAutoResizer : MonoBehaviour
 	{
 		var desiredHeight = CalculateDesiredHeight();
 
-		// The step uses unscaledTime, time since startup rather than a frame delta, so the step
-		// keeps growing the longer the game runs.
-		var actualHeight = Maths.MoveTowards(ourTransform.sizeDelta.y, desiredHeight, moveSpeed * UnityEngine.Time.unscaledTime);
+		// The step uses unscaledDeltaTime, the unscaled frame delta, so the step
+		// stays proportional to the time each frame takes.
+		var actualHeight = Maths.MoveTowards(ourTransform.sizeDelta.y, desiredHeight, moveSpeed * UnityEngine.Time.unscaledDeltaTime);
 		UpdateHeightTo (actualHeight);
 	}
 

@@ -40,6 +40,16 @@ public class TravelTests {
 			var money = GameRun.player.money;
 			yield return Embark( "Paris" );
 			Assert.IsTrue( Views.departureView.isShown );
+			// The panel grows to its rows by the same step each frame.
+			var panel = (RectTransform)Find<DepartureViewAutoResizer>( Views.departureView ).transform;
+			var heights = new List<float> { panel.sizeDelta.y };
+			for( int i = 0; i < 2; i++ ) {
+				yield return null;
+				heights.Add( panel.sizeDelta.y );
+			}
+			Assert.Greater( heights[1], heights[0] );
+			Assert.AreEqual( heights[1] - heights[0], heights[2] - heights[1], 0.001f );
+			yield return GameRun.Until( () => panel.sizeDelta.y == RowsHeight( panel ), 1f, "the panel's full height" );
 			Click( Find<GoButton>( Views.departureView ).gameObject );
 			yield return null;
 			Assert.AreEqual( money - GameData.Static.gameData.journeyData.CostOfTicketForJourney( Journey( "LondonParis" ) ), GameRun.player.money );
@@ -229,6 +239,15 @@ public class TravelTests {
 
 	static void Click( GameObject button ) {
 		button.GetComponent<Button>().onClick.Invoke();
+	}
+
+	/// The summed height of the panel's rows, which the panel grows to.
+	static float RowsHeight( RectTransform panel ) {
+		float height = 0f;
+		foreach( RectTransform row in panel ) {
+			height += row.GetHeight();
+		}
+		return height;
 	}
 
 	/// Frames until the condition holds, reading on through each story that opens on the way.
