@@ -327,7 +327,7 @@ namespace Game
 		{
 			long numDays = arrivalTime.days;
 			//Makes sure that the final arrivalTime remains on the current day, so that the player cannot see this days Journey Travel Menu again
-			var newArrivalTime = Utils.Time.Clamp(arrivalTime + timeDelta,  Utils.Time.ForHours(1), Utils.Time.ForHours(23));
+			var newArrivalTime = Utils.Time.Clamp(arrivalTimeOfDay + timeDelta,  Utils.Time.ForHours(1), Utils.Time.ForHours(23));
 			var dayTime = Utils.Time.ForDays(numDays) + newArrivalTime;
 			//The minimum arrival time can only be as early as the current time
 			dayTime = Utils.Time.Max(dayTime, currentTime);
