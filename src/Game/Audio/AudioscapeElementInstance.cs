@@ -115,7 +115,7 @@ namespace Game.Audio
             if (isPlaying)
             {
                 float activitySlider = ActivitySliderAtTime(currentTimeOfDay);
-                float target = volume * activitySlider;
+                float target = volume * audioscapeElement.volume * activitySlider;
 
                 if (target > 0)
                 {
