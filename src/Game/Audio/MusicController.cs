@@ -75,12 +75,12 @@ namespace Game.Audio
 
         void ReinstantiateEpilogueMusic(bool didWin)
         {
-            // An existing epilogue player is reused, so a later call with a different result keeps
-            // the first clip.
-            if (_epilogueSource == null)
+            // An existing epilogue player is reused only when it already holds the clip for this
+            // result.
+            var clip = didWin ? epilogueWinMusicClip : epilogueLoseMusicClip;
+            if (_epilogueSource == null || _epilogueSource.clip != clip)
             {
                 FadeOutPlayer(ref _epilogueSource);
-                var clip = didWin ? epilogueWinMusicClip : epilogueLoseMusicClip;
                 _epilogueSource = CreatePlayer("Epilogue(" + (didWin ? "Win" : "Lose") + ")", clip);
             }
         }
@@ -173,8 +173,8 @@ namespace Game.Audio
                 volume = 0;
             }
 
-            // This dereferences the sting controller, which is null when there is no game.
-            if (stringController.timeSinceLastSting < StingController.kAverageStingLength)
+            // The sting controller is null when there is no game, so it is checked first.
+            if (stringController != null && stringController.timeSinceLastSting < StingController.kAverageStingLength)
             {
                 volume = 0;
             }
