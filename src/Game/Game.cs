@@ -314,7 +314,7 @@ namespace Game {
 
 		private void RecreatePlayer() {
 			if (_player != null)
-				Destroy(_player);
+				Destroy(_player.gameObject);
 			// Story variable changes are routed to the new player, so this must run before any
 			// story state is loaded into it.
 			_player = Instantiate(playerPrefab).GetComponent<global::Game.Player.Player>();
