@@ -740,9 +740,9 @@ namespace Game
                 if (isUI)
                 {
                     var targetObject = Utils.UI.GetTargetObjectForScreenPos((Vector2)userData["screenPos"]);
-                    // GetTargetObjectForScreenPos may return null. In this branch it is used with
-                    // no check.
-                    var storyView = targetObject.GetComponentWhichImplementsRecursiveParents<StoryView>();
+                    // GetTargetObjectForScreenPos may return null. In this branch a null result
+                    // means no story view.
+                    var storyView = targetObject != null ? targetObject.GetComponentWhichImplementsRecursiveParents<StoryView>() : null;
                     if (storyView != null)
                     {
                         doZoom = false;
@@ -1265,8 +1265,6 @@ namespace Game
         ///  Focus on target journey
         /// </summary>
         public void SetTargetJourney(IJourneyInfo journey) {
-            targetJourney = journey;
-
             var journeyStart = journey.startCity.location;
             var journeyEnd = journey.destinationCity.location;
 
@@ -1284,9 +1282,10 @@ namespace Game
             var midPoint = LerpCoordinatesOnGlobe(journeyStart, journeyEnd, 0.5f);
             SetLookAtCoordinates(midPoint, cameraHeight, true);
 
-            // The mode is set after SetLookAtCoordinates, because that call cancels back to User
-            // mode.
+            // The mode and journey are set after SetLookAtCoordinates, because that call cancels
+            // back to User mode and clears the journey.
             mode = Mode.SelectJourney;
+            targetJourney = journey;
         }
         #endregion
 
@@ -1383,10 +1382,14 @@ namespace Game
         float AngleFromHorizontalOnGlobe (Vector2 start, Vector2 end) {
             // Longitude wraps in 0..1. When the start is more than half a turn east of the end,
             // the end is shifted by +1, so the heading follows the shorter way across the seam.
-            // The reverse case (end.x - start.x > 0.5) is not unwrapped.
+            // In the reverse case (end.x - start.x > 0.5) the end is shifted by -1.
             if (start.x - end.x > 0.5f)
             {
                 return Mathf.Atan2(1 + end.x - start.x, end.y - start.y);
+            }
+            else if (end.x - start.x > 0.5f)
+            {
+                return Mathf.Atan2(end.x - start.x - 1, end.y - start.y);
             }
             else
             {
