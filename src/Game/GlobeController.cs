@@ -133,9 +133,11 @@ namespace Game
                     {
                         _hoverCity.isHovered = false;
 
-                        // This dereferences player without a null check, unlike the other branches
-                        // here, so it needs a player whenever a hover city was set.
-                        player.hoverRouteFinder = null;
+                        // The hover route finder is only cleared when a player exists.
+                        if (player != null)
+                        {
+                            player.hoverRouteFinder = null;
+                        }
                     }
 
                     if (value != null)
