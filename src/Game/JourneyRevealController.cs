@@ -227,12 +227,11 @@ namespace Game {
 						// The flag is cleared before the completion callback so a callback can
 						// start another demonstration.
 						this._routeDemonstrationIsActive = false;
-						this.OnCompletedDemonstration();
 						_userHasClicked = false;
 						_journeysToReveal = null;
 						_journeyRevealSetDatas = null;
-						_onCompletionAction = null;
 						_currJourneyRevealInstance = null;
+						this.OnCompletedDemonstration();
 					}
 				}
 
@@ -288,10 +287,12 @@ namespace Game {
 			player.SetClockPaused(false);
 
 			// Execute callback
-			if (this._onCompletionAction != null) {
+			var onCompletionAction = this._onCompletionAction;
+			_onCompletionAction = null;
+			if (onCompletionAction != null) {
 				// The callback runs before the completion event is raised, with interaction
 				// already re-enabled.
-				this._onCompletionAction();
+				onCompletionAction();
 			}
 
 			DynamicEvent.Raise("GlobeRouteDemonstrationDidComplete");

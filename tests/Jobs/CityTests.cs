@@ -215,6 +215,25 @@ public class CityTests {
 		}
 	}
 
+	[UnityTest]
+	public IEnumerator ARevealStartedWhenTheLastOneCompletesRunsToItsEnd() {
+		try {
+			yield return GameRun.NewTrip();
+			var reveal = GameRun.game.globeController.journeyRevealController;
+			bool done = false;
+			GameRun.player.exploredCityNames = new List<string> { "London" };
+			reveal.DemonstrateAnyNewJourneysThen( () => {
+				GameRun.player.exploredCityNames = new List<string> { "London", "Paris" };
+				reveal.DemonstrateAnyNewJourneysThen( () => done = true );
+			} );
+			yield return GameRun.Until( () => done, 60f, "the second reveal" );
+			Assert.IsFalse( reveal.routeDemonstrationIsActive );
+			Assert.IsTrue( GameRun.game.globeCameraControls.userInteractionEnabled );
+		} finally {
+			GameRun.End();
+		}
+	}
+
 	/// The game's events of those names heard while it lives, with the data each last carried.
 	sealed class Heard : IDisposable {
 		public readonly Dictionary<string, IDictionary<string, object>> last = new Dictionary<string, IDictionary<string, object>>();
