@@ -70,6 +70,26 @@ public class CityTests {
 		}
 	}
 
+	/// On the morning of a day the train to Lisbon leaves Paris, with the train known, Fogg counts the hours to it.
+	[UnityTest]
+	public IEnumerator OnArrivalFoggCountsTheHoursToTodaysDeparture() {
+		using( var heard = new Heard( "AddFoggSpeechBubbleToQueue" ) )
+		try {
+			yield return GameRun.NewTrip();
+			Commands.HandleCommand( "ExploreCity Paris" );
+			Commands.HandleCommand( "TeleportTo Paris" );
+			yield return GameRun.Until( () => GameRun.player.state == PlayerState.City, 30f, "arrival in Paris" );
+			var journey = GameResources.Static.mapData.journeys[ "ParisLisbon" ];
+			CityRun.clock.currentTime = Time.ForDaysHoursAndMinutes( 1, 7, 0 );
+			CityRun.clock.currentTime = Time.ForDaysHoursAndMinutes( 1 + GameRun.player.DaysUntilNextSailingOf( journey ), 7, 0 );
+			GameRun.player.PollFoggWithContext( FogginatorContext.ArrivingInCity );
+			var hours = GameRun.player.TimeUntilNextDepartureOf( journey ).hours;
+			StringAssert.StartsWith( "We have " + hours + " hours until the next departure", (string)heard.last[ "AddFoggSpeechBubbleToQueue" ][ "string" ] );
+		} finally {
+			GameRun.End();
+		}
+	}
+
 	[UnityTest]
 	public IEnumerator ANightInTheHotelCostsItsPriceAndRestores() {
 		try {

@@ -36,7 +36,8 @@ public class TripTests {
 		}
 	}
 
-	/// A saved trip (in Paris with £1234 on day 2) is continued when the Game scene is loaded again.
+	/// A saved trip (in Paris with £1234 on day 2 and extra luggage bought for Lisbon) is continued when the
+	/// Game scene is loaded again.
 	[UnityTest]
 	public IEnumerator ASavedTripContinuesWhenTheGameIsLoadedAgain() {
 		try {
@@ -44,6 +45,8 @@ public class TripTests {
 			CommandHandlers.HandleCommand( "TeleportTo Paris" );
 			CommandHandlers.HandleCommand( "SetMoney 1234" );
 			CommandHandlers.HandleCommand( "SetDay 2" );
+			var journey = GameResources.Static.mapData.journeys[ "ParisLisbon" ];
+			GameRun.player.AddExtraLuggageToJourney( journey );
 			CommandHandlers.HandleCommand( "SaveGame" );
 			var time = GameData.Static.clock.currentTime;
 			CommandHandlers.HandleCommand( "SetDay 5" );
@@ -54,6 +57,7 @@ public class TripTests {
 			Assert.AreEqual( "Paris", GameRun.player.currentCity.name );
 			Assert.AreEqual( 1234, GameRun.player.money.pounds );
 			Assert.AreEqual( time, GameData.Static.clock.currentTime );
+			Assert.AreEqual( journey.info.luggage.extraLuggage.extraCapacity, GameRun.player.ExtraLuggageForJourney( journey ) );
 			Assert.IsFalse( GameRun.game.prologueActive );
 			Assert.IsTrue( GameViews.Static.settingsView.showSettingsCog );
 		} finally {

@@ -838,7 +838,7 @@ namespace Game.Player {
 				timeWhenWeWillHaveExplored = clock.currentTime + kTimeToPassForExploreContent;
 			}
 			
-			Time earliestExploreTime = Time.ForDaysHoursAndMinutes((int)clock.currentTime.days, 23, 0);
+			Time earliestExploreTime = Time.ForHours(23);
 			timeWhenWeWillHaveExplored = Time.ForDays(timeWhenWeWillHaveExplored.days) + Time.Min(timeWhenWeWillHaveExplored.hoursPart, earliestExploreTime);
 			
 			// The explore end time is never earlier than now.
@@ -1248,7 +1248,7 @@ namespace Game.Player {
 				IJourneyData journeyData = gameData.journeyData;
 				foreach (GameResources.MapData.IJourneyInfo journey in journeys) {
 					if (journeyData.DaysUntilNextSailingOf(journey) == 0) {
-						Time timeUntilThisDeparture = DepartureTimeIfLeavingNowForJourney(journey, ignoreFlexibleTimings: false) - clock.currentTimeOfDay;
+						Time timeUntilThisDeparture = DepartureTimeIfLeavingNowForJourney(journey, ignoreFlexibleTimings: false) - clock.currentTime;
 						if (timeUntilThisDeparture < shortestTime) {
 							shortestTime = timeUntilThisDeparture;
 						}
@@ -2625,7 +2625,7 @@ namespace Game.Player {
 				DoSaveFor(visitedCityNames, saveData, "visitedCities");
 				DoSaveFor(purchasePriceForItemNames, saveData, "pricesAtWhichItemsWerePurchased");
 				DoSaveFor(purcaseNamesFromCurrentCity, saveData, "purchasesFromCurrentCity");
-				DoSaveFor(purcaseNamesFromCurrentCity, saveData, "extraLuggageForTransports");
+				DoSaveFor(_extraLuggageForTransports, saveData, "extraLuggageForTransports");
 				DoSaveFor(previousJourneyName, saveData, "previousJourneyName");
 				DoSaveFor(conversationHistoryData, saveData, "_conversationHistories");
 				DoSaveFor(exploredCityNames, saveData, "exploredCityNames");
@@ -2644,7 +2644,8 @@ namespace Game.Player {
 				visitedCityNames = DoLoadFor<IList<string>>(saveData, "visitedCities");
 				purchasePriceForItemNames = DoLoadFor<IDictionary<string, MoneyValue>>(saveData, "pricesAtWhichItemsWerePurchased");
 				purcaseNamesFromCurrentCity = DoLoadFor<IList<string>>(saveData, "purchasesFromCurrentCity");
-				purcaseNamesFromCurrentCity = DoLoadFor<IList<string>>(saveData, "extraLuggageForTransports");
+				// Older saves hold purchase names under this key, which read as no extra luggage.
+				_extraLuggageForTransports = saveData.TryChildAsObject("extraLuggageForTransports", new Dictionary<string, int>());
 				previousJourneyName = DoLoadFor<string>(saveData, "previousJourneyName");
 				conversationHistoryData = DoLoadFor<IDictionary<string, ConversationHistory>>(saveData, "_conversationHistories");
 				exploredCityNames = DoLoadFor<ICollection<string>>(saveData, "exploredCityNames");
