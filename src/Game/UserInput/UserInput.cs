@@ -220,12 +220,13 @@ namespace Game.UserInput {
                     // events above.
                     parameters.Remove("screenOffset");
 
-                    // Taken before the start position is updated, so the Begin event carries the
-                    // previous scroll's start position.
+                    // Set for ongoing scrolls; a new scroll replaces it below with its own start
+                    // position.
                     parameters["initialScrollScreenPos"] = _mouseScrollStartScreenPos;
                     
                     if (!wasMouseScrolling) {
                         _mouseScrollStartScreenPos = screenPos;
+                        parameters["initialScrollScreenPos"] = _mouseScrollStartScreenPos;
                         
                         // Begin always reports a zero offset; the first real offset arrives with
                         // the following scroll event.
