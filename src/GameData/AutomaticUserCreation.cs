@@ -31,8 +31,7 @@ namespace GameData
 				public static void InitiateLogin()
 				{
 					// The flag prevents overlapping attempts. It is cleared on every completion
-					// path except the user query: if that query faults, reading t.Result throws
-					// and the flag stays set.
+					// path, including a failed user query.
 					if (isParseInitialised
 					    	&& !loginInProgress)
 					{
@@ -50,6 +49,12 @@ namespace GameData
 								var query = ParseUser.Query.WhereEqualTo("username", userCreds.userName);
 								query.FindAsync().ContinueWith(t =>
 								{
+									if (t.IsFaulted || t.IsCanceled)
+									{
+										ParseHelpers.LogParseResponseErrors(t);
+										loginInProgress = false;
+										return;
+									}
 									var queryResults = t.Result;
 									// A lookup by username decides whether to log in or sign up,
 									// so a stored account that no longer exists on the server is
