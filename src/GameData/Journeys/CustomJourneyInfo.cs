@@ -358,14 +358,14 @@ namespace GameData.Journeys
             // How far into the next leg the diversion happens; 5 in the example above.
             float distanceThroughJoinRoute = divertAtDistance - distanceToJoinRoute;
             ReadOnlyCollection<InterCityRoute> initialRoutes = initialJourney.interCityRoutes;
-            // A null joinedRoute means all legs were kept, and then routePoints below is read from
-            // null.
+            // A null joinedRoute means all legs were kept, and then the join route starts at the
+            // initial journey's destination.
             InterCityRoute joinedRoute = numInitialInterCityRoutesUsed < initialRoutes.Count ? initialRoutes[numInitialInterCityRoutesUsed] : null;
             ICityInfo joinedRouteStartCity = joinedRoute != null ? joinedRoute.startCity : initialJourney.destinationCity;
             
             joinRoute = new InterCityRoute(joinedRouteStartCity);
             
-            ReadOnlyCollection<Vector2> routePoints = joinedRoute.routePoints;
+            ReadOnlyCollection<Vector2> routePoints = joinedRoute != null ? joinedRoute.routePoints : new List<Vector2> { joinedRouteStartCity.location }.AsReadOnly();
             Vector2 currPoint = routePoints[0];
             
             joinRoute.AddRoutePoint(currPoint);
