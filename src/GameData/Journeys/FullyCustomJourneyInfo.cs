@@ -28,9 +28,9 @@ namespace GameData.Journeys
         public static IJourneyInfo CreateFullyCustomJourney(ICityInfo startCity, ICityInfo endCity, IList<Vector2> routePoints)
         {
             // Returned whether or not it was registered; customJourneys is null when no journey
-            // data exists, so registration then fails on a null reference.
+            // data exists, so registration is then skipped.
             IJourneyInfo result = new FullyCustomJourneyInfo(startCity, endCity, routePoints);
-            customJourneys.AddCustomJourney(result);
+            if (customJourneys != null) customJourneys.AddCustomJourney(result);
             return result;
         }
 
