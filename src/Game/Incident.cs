@@ -373,8 +373,8 @@ namespace Game
 						parseObject["transportType"] = transportType;
 					}
 					// The coordinates are stored as a "{x, y}" string rather than a geo type.
-					// Formatting uses the current culture's number format.
-					parseObject["coordinates"] = "{" + coordinates.x + ", " + coordinates.y + "}";
+					// Formatting uses the invariant culture, as Vector2FromiOSString parses it.
+					parseObject["coordinates"] = "{" + coordinates.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + coordinates.y.ToString(System.Globalization.CultureInfo.InvariantCulture) + "}";
 					parseObject["clockTime"] = clockTime.minutes;
 
 					if(gameEvent != null)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using GameResources.MapData;
 using Newtonsoft.Json;
@@ -141,12 +142,12 @@ namespace GameData.Journeys
 			{
 				Time timeToTravelRemainder = Time.ForDays(1000);
 				
-				// The speed from ProgressSpeedAtProgress is distance per second, not progress per
-				// second, so this quotient divides progress by distance; the 1000 day cap bounds
+				// The speed from ProgressSpeedAtProgress is distance per second, so the remaining
+				// progress is turned into distance first; the 1000 day cap bounds
 				// the result when that speed is near zero.
 				if (associatedSpeedOnOriginalRoute > 0.0000000001f)
 				{
-					double timeToTraverseRemainingSegmentSeconds = remainingDistanceProgress / associatedSpeedOnOriginalRoute;
+					double timeToTraverseRemainingSegmentSeconds = remainingDistanceProgress * diversionSurfaceDistance / associatedSpeedOnOriginalRoute;
 					// time to traverse remainingroute could outweigh the 1000 days, so use whichever is smallest...
 					timeToTravelRemainder = Time.Min(timeToTravelRemainder, Time.ForSeconds(timeToTraverseRemainingSegmentSeconds));
 				}
@@ -271,10 +272,10 @@ namespace GameData.Journeys
 			{
 				// Load from journeysData which contains journeys from save file XML.
 				_journey = mapData.journeys.GetOrDefault(value);
-				if (_journey == null)
+				if (_journey == null && customJourneyInfos != null)
 				{
-					// customJourneyInfos is null when journeyData is unavailable, and then this
-					// call would fail.
+					// customJourneyInfos is null when journeyData is unavailable, and then the
+					// journey stays null.
 					_journey = customJourneyInfos.GetJourneyWithName(value);
 				}
 			}
@@ -712,9 +713,9 @@ namespace GameData.Journeys
 					IList<Vector2> pointslist = journey.journeyPoints;
 					IEnumerable<string> pointStr = pointslist.Select(
 						(point) => {
-							// Uses the current culture's ToString, so the number format depends on
+							// Uses the invariant culture, so the number format does not depend on
 							// the device locale.
-							return "{" + point.x.ToString() + "," + point.y.ToString() + "}";
+							return "{" + point.x.ToString(CultureInfo.InvariantCulture) + "," + point.y.ToString(CultureInfo.InvariantCulture) + "}";
 						}
 					);
 
