@@ -172,7 +172,7 @@ namespace GameData
 					{
 						// Copies into a new list so the handler never holds the collection's
 						// mutable list.
-						IList<IIncident> incidents = mutableIncidents.Cast<IIncident>().ToList();
+						IList<IIncident> incidents = mutableIncidents != null ? mutableIncidents.Cast<IIncident>().ToList() : null;
 						resultHandler(incidents);
 					}
 					);

@@ -179,6 +179,10 @@ public class BackendTests {
 			yield return Explore();
 			yield return Backend( () => GameRun.game.globeController.previousRouteGhost != null, "the previous route" );
 			Assert.AreEqual( loaded, GameRun.game.globeController.previousRouteGhost );
+			// A named ghost keeps its name when loaded back.
+			loaded.playerName = "Phileas";
+			multiplayerData.UpdateGhost( loaded );
+			Assert.AreEqual( "Phileas", Object.FindObjectsOfType<MultiplayerCollection>().Single().LoadAvailableGhosts().Single().playerName );
 		} finally {
 			GameRun.End();
 		}

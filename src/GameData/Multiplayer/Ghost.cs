@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
+using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Parse;
 using GameResources;
@@ -56,6 +57,11 @@ namespace GameData.Multiplayer
 		[JsonProperty]
 		string _playerName;
 		string _censoredPlayerName;
+
+		[OnDeserialized]
+		void RebuildCensoredPlayerName( StreamingContext context ) {
+			_censoredPlayerName = CensorPlayerName( _playerName );
+		}
 
 		[JsonProperty]
 		bool _savedOffline;
@@ -343,9 +349,8 @@ namespace GameData.Multiplayer
 			multiplayerData.AsyncFetchIncidentsForGhost( this, 
 				(IList<IIncident> newIncidents) => 
 			{
-				// AsReadOnly is called on newIncidents before the null check below, so a null
-				// result fails here.
-				incidents = newIncidents.AsReadOnly();
+				// A null result leaves incidents unset, and the completion block is still called.
+				incidents = newIncidents != null ? newIncidents.AsReadOnly() : null;
 
 				int numFetched = newIncidents != null ? newIncidents.Count : 0;
 				completionBlock( incidents );
