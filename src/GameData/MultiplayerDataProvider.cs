@@ -44,7 +44,7 @@ namespace GameData
 				
 				public void AsyncFetchPlaythroughsAndIncidents(int playthroughCount, int incidentCount, System.Action<IList<Ghost>, IList<IIncident>> resultHandler)
 				{
-					// Set false only on the success path; after a fault or exception it stays
+					// Set false on the success and failure paths; after an exception it stays
 					// true.
 					isRefreshing = true;
 
@@ -96,6 +96,11 @@ namespace GameData
 							else
 							{
 								ParseHelpers.LogParseResponseErrors(parseResponse);
+								U3D.Threading.Tasks.Task.RunInMainThread(() =>
+								{
+									resultHandler(new List<Ghost>().AsReadOnly(), new List<IIncident>().AsReadOnly());
+									isRefreshing = false;
+								});
 							}
 						}
 						catch (System.Exception)
@@ -167,7 +172,8 @@ namespace GameData
 							{"playthroughId", ghost.parsePlaythroughId}
 						};
 
-						return ParseCloud.CallFunctionAsync<IList<global::Parse.ParseObject>>("incidentsForPlaythrough", parseQuery).ContinueWith(parseResponse =>
+						var loadSource = new TaskCompletionSource<bool>();
+						ParseCloud.CallFunctionAsync<IList<global::Parse.ParseObject>>("incidentsForPlaythrough", parseQuery).ContinueWith(parseResponse =>
 						{
 							try
 							{
@@ -175,19 +181,22 @@ namespace GameData
 								{
 									IList<global::Parse.ParseObject> incidentObjects = parseResponse.Result;
 									AsyncIncidentArrayFromParseObjects(incidentObjects, (IList<IIncident> parsedResults)=>
-																	  									  {resultHandler(parsedResults);});
+																	  									  {resultHandler(parsedResults); loadSource.TrySetResult(true);});
 								}
 								else
 								{
 									ParseHelpers.LogParseResponseErrors(parseResponse);
 									// Null signals a failure, as distinct from an empty list.
 									resultHandler(null);
+									loadSource.TrySetResult(true);
 								}
 							}
 							catch (System.Exception)
 							{
+								loadSource.TrySetResult(true);
 							}
 						});
+						return loadSource.Task;
 					}
 					return null;
 				}
