@@ -116,7 +116,8 @@ namespace GameViews.Globe
 		
 		public Vector3 ScreenPositionToUIPosition(Vector3 screenPosition)
 		{
-			Vector3 viewportPosition = this.uiCanvas.worldCamera.ScreenToViewportPoint(screenPosition);
+			Camera playerCamera = this.uiCanvas.worldCamera != null ? this.uiCanvas.worldCamera : Camera.main;
+			Vector3 viewportPosition = playerCamera.ScreenToViewportPoint(screenPosition);
 			return ViewportPositionToUIPosition(viewportPosition);
 		}
 		
