@@ -466,11 +466,10 @@ namespace GameViews.Globe
                     float fadeTime = isDying ? dyingFadeTime : userLayerInfo.desiredOpacityBlendTime;
                     if(fadeTime > 0f)
                     {
-                        // Each frame closes deltaTime/fadeTime of the remaining gap, so the fade
-                        // eases out exponentially and only reaches the target exactly when a
-                        // frame's delta is at least fadeTime. The decremented fadeTime is a local
-                        // and is not kept.
-                        currentOpacity = Mathf.Lerp(currentOpacity, newOpacity, Mathf.Clamp(deltaTime / fadeTime, 0f, 1f));
+                        // Each frame moves the opacity by deltaTime/fadeTime toward the target,
+                        // so a full fade takes fadeTime and ends exactly on the target. The
+                        // decremented fadeTime is a local and is not kept.
+                        currentOpacity = Mathf.MoveTowards(currentOpacity, newOpacity, deltaTime / fadeTime);
                         fadeTime = Mathf.Max(0, fadeTime - deltaTime);
                     }
                     else
