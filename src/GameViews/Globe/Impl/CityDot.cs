@@ -151,6 +151,7 @@ namespace GameViews.Globe.Impl
 		private void Awake()
 		{
 			m_cityDotSpriteRenderer = GetComponent<SpriteRenderer>();
+			UpdateDotAppearance();
 			// Captured in Awake, before distance scaling starts rewriting localScale every frame.
 			this.originalLocalScale = this.transform.localScale;
 		}
