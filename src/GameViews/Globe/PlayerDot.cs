@@ -118,7 +118,10 @@ namespace GameViews.Globe
             _eventHelper.RemoveAllListeners();
             // The icon lives under another canvas, not as a child, so it is not destroyed with
             // this object and must be destroyed here.
-            Destroy(_transportIcon);
+            if (_transportIcon != null)
+            {
+                Destroy(_transportIcon.gameObject);
+            }
             _transportIcon = null;
         }
 
