@@ -73,7 +73,8 @@ namespace GameViews.InfoCard
 			
 			// Once fully hidden, jumps instantly to the best card, so the strip opens already
 			// positioned there.
-			TweenToCardView(GetBestTargetCard(), 0);
+			var bestCard = GetBestTargetCard();
+			if (bestCard != null) TweenToCardView(bestCard, 0);
 		}
 
 
@@ -235,7 +236,7 @@ namespace GameViews.InfoCard
 			{
 				// If the number of sub-views is different (including 0),
 				// then scroll the scroll view back to the central subview.
-				CoroutineHelper.DelayFrame(() => TweenToCardView(GetBestTargetCard(), time:0f), frameCount:1);
+				CoroutineHelper.DelayFrame(() => { var bestCard = GetBestTargetCard(); if (bestCard != null) TweenToCardView(bestCard, time:0f); }, frameCount:1);
 			}
 		}
 		
