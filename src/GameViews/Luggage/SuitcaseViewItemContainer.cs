@@ -108,7 +108,7 @@ namespace GameViews.Luggage
             var position = new Vector2(rectTransform.position.x, rectTransform.position.y);
             position -= new Vector2(
                 rectTransform.GetWidth() * rectTransform.lossyScale.x * 0.5f,
-                rectTransform.GetHeight() * rectTransform.lossyScale.y
+                rectTransform.GetHeight() * rectTransform.lossyScale.y * 0.5f
             );
 
             position += Vector2.Scale((Vector2)suitcasePosition, itemBlockSize);
