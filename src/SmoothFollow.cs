@@ -4,6 +4,17 @@ public class SmoothFollow : MonoBehaviour
 {
     public GameObject target;
 
+    private Vector3 offsetPosition;
+    private Quaternion offsetRotation;
+    private Vector3 offsetScale;
+
+    void Awake()
+    {
+        offsetPosition = transform.localPosition;
+        offsetRotation = transform.localRotation;
+        offsetScale = transform.localScale;
+    }
+
     public void Reset()
     {
         CheckTarget();
@@ -30,10 +41,10 @@ public class SmoothFollow : MonoBehaviour
     {
         if ( target != null )
         {
-            transform.position = target.transform.position + transform.localPosition;
-            transform.rotation = target.transform.rotation*transform.localRotation;
+            transform.position = target.transform.position + offsetPosition;
+            transform.rotation = target.transform.rotation*offsetRotation;
             // Scale is multiplied per axis, so target (2,2,2) and own (1,0.5,1) give (2,1,2).
-            transform.localScale = new Vector3(target.transform.localScale.x * transform.localScale.x, target.transform.localScale.y * transform.localScale.y, target.transform.localScale.z * transform.localScale.z);
+            transform.localScale = new Vector3(target.transform.localScale.x * offsetScale.x, target.transform.localScale.y * offsetScale.y, target.transform.localScale.z * offsetScale.z);
         }
     }
 }
