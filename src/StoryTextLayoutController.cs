@@ -27,6 +27,8 @@ public class StoryTextLayoutController : LayoutGroup
   /// </summary>
   public float latestContentY {
     get {
+      if (_layoutChildren == null) { return 0f; }
+
       foreach (var child in _layoutChildren) {
         if (child is StoryChoiceElement) {
           // ... this class has already calculated its position, so just return its offset
