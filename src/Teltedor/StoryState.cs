@@ -163,7 +163,7 @@ namespace Teltedor
             initialLogicContext.MergeWithVariablesFromDictionary(variables); // merges global declarations in
             
             // find changed variables and send them to observer
-            var removedVariables = oldContext.variables.Except(variables);
+            var removedVariables = variables.Except(oldContext.variables);
             IDictionary<string, object> removedVariablesDict = removedVariables.ToDictionary(p => p.Key, p => p.Value);
             NotifyObserverOfUpdatedVariables(removedVariablesDict);
         }
@@ -279,7 +279,7 @@ namespace Teltedor
                     secondLastLogicContext = initialLogicContext;
                 } else {
                     // With no chunks there is nothing to compare against.
-                    return null;
+                    return new Dictionary<string, object>();
                 }
                 
                 IDictionary<string, object> latestLogicContext = currentLogicContext.variables;

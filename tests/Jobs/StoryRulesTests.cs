@@ -1,4 +1,5 @@
 // Rules of the story engine (src/Teltedor) that the city's stories rest on, checked on small stories of their own.
+using System.Collections.Generic;
 using NUnit.Framework;
 using UnityEngine;
 using Teltedor;
@@ -12,6 +13,10 @@ public class StoryRulesTests {
 		story.mainJSON = new TextAsset( json.Replace( '\'', '"' ) );
 		story.Awake();
 		return story;
+	}
+
+	class HeardVariables : Dictionary<string, object>, IStoryVariableObserver {
+		public void OnVariableChanged( string variableName, object newValue ) { this[ variableName ] = newValue; }
 	}
 
 	[Test]
@@ -30,6 +35,20 @@ public class StoryRulesTests {
 		try {
 			var chunk = story.ContinueFrom( ":port" );
 			Assert.AreEqual( "Hello Ann. 42 at the quay", string.Join( "", chunk.Content ) );
+		} finally {
+			Object.Destroy( story.gameObject );
+		}
+	}
+
+	[Test]
+	public void ResetTellsTheObserverTheStartingValues() {
+		var story = StoryFrom( @"{ 'initial': 'start', 'variables': { 'money': 100 }, 'stitches': { 'start': { 'content': 'x' } } }" );
+		try {
+			story.state.SetVariable( "money", 50 );
+			var heard = new HeardVariables();
+			story.state.storyVariableObserver = heard;
+			story.ResetAll();
+			Assert.AreEqual( 100, System.Convert.ToInt32( heard[ "money" ] ) );
 		} finally {
 			Object.Destroy( story.gameObject );
 		}
