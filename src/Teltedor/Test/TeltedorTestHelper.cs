@@ -32,7 +32,7 @@ namespace Teltedor.Test
         {
             try {
                 _story = GetComponent<Story>();
-                _success = true;
+                _success = _story != null;
             } finally {
                 _isFinished = true;
             }
