@@ -30,6 +30,7 @@ namespace Test
                     remainingYields --;
                     yield return null;
                 }
+                Assert.IsTrue(testComp.isFinished, "Teltedor test helper did not finish within 100 frames.");
             }
             finally
             {
