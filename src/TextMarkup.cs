@@ -102,8 +102,8 @@ public static class TextMarkup
 		{
 			int searchIndex = 0;
 			
-			// Every pass needs a closing tag after the opening one. Without it IndexOf returns -1
-			// and Substring throws.
+			// Every pass needs a closing tag after the opening one. Without it the search for
+			// this style stops and the remaining text is left as it is.
 			while (searchIndex < markedUpText.Length && markedUpText.IndexOf(currStyle.markupPrefixToken, searchIndex) > -1)
 			{
 				int prefixTokenStartingIndex = markedUpText.IndexOf(currStyle.markupPrefixToken, searchIndex);
@@ -111,6 +111,10 @@ public static class TextMarkup
 				// The closing tag is looked up from searchIndex, not from after the opening tag,
 				// so nested tags of the same style pair with the first closing tag found.
 				int postfixTokenStartingIndex = markedUpText.IndexOf(currStyle.markupPostfixToken, searchIndex);
+				if (postfixTokenStartingIndex < prefixTokenInsideEndCharacterIndex)
+				{
+					break;
+				}
 				int postfixTokenOutsideEndCharacterIndex = postfixTokenStartingIndex + currStyle.markupPostfixToken.Length;
 				
 				searchIndex = postfixTokenOutsideEndCharacterIndex;

@@ -84,6 +84,9 @@ public class TextRulesTests {
 		Assert.AreEqual( "(x)", TextMarkup.Parse( "(  x )" ) );
 		Assert.AreEqual( "line\nnext", TextMarkup.Parse( " line<br><br>  next " ) );
 		Assert.AreEqual( "It’s ‘a , b’ done", TextMarkup.Parse( "It's '`a , b`' done" ) );
+		// A tag a writer left unclosed, or closed only before it, stays as written.
+		Assert.AreEqual( "a <p>b", TextMarkup.Parse( "a <p>b" ) );
+		Assert.AreEqual( "a </p> b <p>c", TextMarkup.Parse( "a </p> b <p>c" ) );
 		Assert.IsNull( TextMarkup.Parse( null ) );
 	}
 
