@@ -37,7 +37,7 @@ public static partial class Utils {
 			UnityEngine.Vector3 axis;
 
 			diff.ToAngleAxis( out angle, out axis );
-			return angle < tolerance;
+			return angle < tolerance || ( 360f - angle ) < tolerance;
 		}
 
 		public static bool Equals( Transform3 lhs, Transform3 rhs ) {
