@@ -43,7 +43,7 @@ public static partial class Utils {
 				var value = 0.0f;
 				var totalWeights = 0.0f;
 				for( int i = 0; i < numValues; i++ ) {
-					var weight = Mathf.Lerp( 1, _oldFrameWeighting, i / ( numValues - 1.0f ) );
+					var weight = Mathf.Lerp( _oldFrameWeighting, 1, i / ( numValues - 1.0f ) );
 					totalWeights += weight;
 					value += weight * _values[ i ];
 				}
