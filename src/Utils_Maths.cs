@@ -50,7 +50,7 @@ public static partial class Utils {
 		}
 
         public static double LerpClamp( double from, double to, double t ) {
-            return Clamp( Lerp( from, to, t ), from, to );
+            return Clamp( Lerp( from, to, t ), Math.Min( from, to ), Math.Max( from, to ) );
         }
 
 		public static double NormClamp( double value, double from, double to ) {
@@ -145,7 +145,7 @@ public static partial class Utils {
 		}
 
         public static float LerpClamp( float from, float to, float t ) {
-            return Maths.Clamp( Lerp( from, to, t ), from, to );
+            return Maths.Clamp( Lerp( from, to, t ), Mathf.Min( from, to ), Mathf.Max( from, to ) );
         }
 
 		public static float NormClamp( float value, float from, float to ) {
@@ -219,15 +219,15 @@ public static partial class Utils {
 		}
 
 		public static int Combinations( int fromN, int choosingR ) {
-			int choosingNumerator = 1;
-			int choosingDenominator = 1;
+			long choosingNumerator = 1;
+			long choosingDenominator = 1;
 
 			for( int i = 0; i < choosingR; i++ ) {
 				choosingNumerator *= ( fromN - i );
 				choosingDenominator *= ( choosingR - i );
 			}
 
-			return choosingNumerator / choosingDenominator;
+			return ( int ) ( choosingNumerator / choosingDenominator );
 		}
 
 		public static int Factorial( int x ) {
@@ -241,7 +241,10 @@ public static partial class Utils {
 		public static float PoissonProbabilityForOutcome( int x, float lambda ) {
 			float probability = 0.0f;
 			if( x >= 0 ) {
-				probability = ( Mathf.Pow( lambda, x ) * Mathf.Exp( -1.0f * lambda ) ) / Factorial( x );
+				probability = Mathf.Exp( -1.0f * lambda );
+				for( int k = 1; k <= x; k++ ) {
+					probability *= lambda / k;
+				}
 			}
 			return probability;
 		}
@@ -286,8 +289,8 @@ public static partial class Utils {
 			var esltSceneCoordinatesStrX = match.Groups[ 1 ].Value;
 			var esltSceneCoordinatesStrY = match.Groups[ 2 ].Value;
 
-			float esltSceneCoordinatesImageOffsetX = float.Parse( esltSceneCoordinatesStrX );
-			float esltSceneCoordinatesImageOffsetY = float.Parse( esltSceneCoordinatesStrY );
+			float esltSceneCoordinatesImageOffsetX = float.Parse( esltSceneCoordinatesStrX, System.Globalization.CultureInfo.InvariantCulture );
+			float esltSceneCoordinatesImageOffsetY = float.Parse( esltSceneCoordinatesStrY, System.Globalization.CultureInfo.InvariantCulture );
 
 			return new Vector2( esltSceneCoordinatesImageOffsetX, esltSceneCoordinatesImageOffsetY );
 		}
@@ -297,8 +300,8 @@ public static partial class Utils {
 			var esltSceneCoordinatesStrX = match.Groups[ 1 ].Value;
 			var esltSceneCoordinatesStrY = match.Groups[ 2 ].Value;
 			
-			float esltSceneCoordinatesImageOffsetX = float.Parse( esltSceneCoordinatesStrX );
-			float esltSceneCoordinatesImageOffsetY = float.Parse( esltSceneCoordinatesStrY );
+			float esltSceneCoordinatesImageOffsetX = float.Parse( esltSceneCoordinatesStrX, System.Globalization.CultureInfo.InvariantCulture );
+			float esltSceneCoordinatesImageOffsetY = float.Parse( esltSceneCoordinatesStrY, System.Globalization.CultureInfo.InvariantCulture );
 			
 			return new Vector2( esltSceneCoordinatesImageOffsetX, esltSceneCoordinatesImageOffsetY );
 		}
