@@ -56,6 +56,8 @@ public static partial class Utils {
 
 				_sortedCandidateGraphEntries = new List<GraphEntry>();
 				_graphEntries = new Dictionary<GraphElement, GraphEntry>();
+				_targetEntry = null;
+				_startEntry = null;
 
 				return solution;
 			}
@@ -161,7 +163,7 @@ public static partial class Utils {
 			}
 
 			private void RemoveSortedCandidate( GraphEntry candidateEntry ) {
-				var arrayIndex = _sortedCandidateGraphEntries.BinarySearch( candidateEntry, new CandidateComparer() );
+				var arrayIndex = _sortedCandidateGraphEntries.IndexOf( candidateEntry );
 				// If we find the value, remove it
 				if( arrayIndex >= 0 ) {
 					_sortedCandidateGraphEntries.RemoveAt( arrayIndex );
