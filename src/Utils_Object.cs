@@ -22,7 +22,7 @@ public static partial class Utils {
 
 		public static bool TrySetPropertyValue( object tgt, string propName, object value ) {
 			var property = tgt.GetType().GetProperty( propName );
-			if( property != null && property.CanWrite && ( property.PropertyType == value.GetType() ) ) {
+			if( property != null && property.CanWrite && ( value == null ? ( !property.PropertyType.IsValueType || Nullable.GetUnderlyingType( property.PropertyType ) != null ) : property.PropertyType == value.GetType() ) ) {
 				property.SetValue( tgt, value, null );
 				return true;
 			}
