@@ -129,7 +129,7 @@ public static partial class Utils {
 
 				public ulong NextULong( ulong max ) {
 					var u32Max = ( ulong ) uint.MaxValue;
-					var rndMax = ( uint ) UnityEngine.Mathf.Min( max / u32Max, u32Max );
+					var rndMax = ( uint ) Maths.Min( max / u32Max, u32Max );
 					var rndMSU = NextUint( rndMax );
 					var rndULL = rndMSU * u32Max;
 					var rndLSU = ( uint ) Maths.Min( max - rndULL, u32Max );
