@@ -19,7 +19,7 @@ public static partial class Utils {
 
         public static float CurrentRenderWidth() {
             if( Camera.main.targetTexture != null ) {
-                return Camera.main.rect.width;
+                return Camera.main.targetTexture.width;
             }
 
             return Utils.Screen.width;
@@ -27,7 +27,7 @@ public static partial class Utils {
 
         public static float CurrentRenderHeight() {
             if( Camera.main.targetTexture != null ) {
-                return Camera.main.rect.height;
+                return Camera.main.targetTexture.height;
             }
 
             return Utils.Screen.height;
