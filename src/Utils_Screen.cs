@@ -84,7 +84,7 @@ public static partial class Utils {
 		}
 
 		public static Resolution? NextResolutionThanGivenInList( Resolution resolution, IList< Resolution > resolutionOptions ) {
-			var nextScreenOptions = Utils.Screen.currentViableResolutions
+			var nextScreenOptions = resolutionOptions
 				.Where( res => ResolutionOrdering( res, resolution ) > 0 );
 
 			if( !nextScreenOptions.Any() ) {
@@ -94,7 +94,7 @@ public static partial class Utils {
 		}
 
 		public static Resolution? PreviousResolutionThanGivenInList( Resolution resolution, IList< Resolution > resolutionOptions ) {
-			var nextScreenOptions = Utils.Screen.currentViableResolutions
+			var nextScreenOptions = resolutionOptions
 				.Where( res => ResolutionOrdering( res, resolution ) < 0 );
 
 			if( !nextScreenOptions.Any() ) {
