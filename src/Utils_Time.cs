@@ -377,15 +377,15 @@ public static partial class Utils {
 		}
 
 		public override string ToString() {
-			if( this < zero ) {
+			if( this < zero && nanoseconds != minRepresentableNanoseconds ) {
 				return "-" + ( -this ).ToString();
 			}
 
-			long daysValue = days;
-			long hoursValue = hoursPart.hours;
-			long minutesValue = minutesPart.minutes;
-			long secondsValue = secondsPart.seconds;
-			long fractionValue = fractionPart.nanoseconds;
+			long daysValue = Math.Abs( days );
+			long hoursValue = Math.Abs( nanoseconds % nanosecondsPerDay / nanosecondsPerHour );
+			long minutesValue = Math.Abs( nanoseconds % nanosecondsPerHour / nanosecondsPerMinute );
+			long secondsValue = Math.Abs( nanoseconds % nanosecondsPerMinute / nanosecondsPerSecond );
+			long fractionValue = Math.Abs( nanoseconds % nanosecondsPerSecond );
 
 			string result = string.Empty;
 			if( daysValue != 0L ) {
@@ -414,6 +414,9 @@ public static partial class Utils {
 					fractionString = "." + fractionString;
 				}
 				result = result + secondsValue.ToString() + fractionString + ( secondsValue == 1L && fractionValue == 0L ? " sec" : " secs" );
+			}
+			if( this < zero ) {
+				result = "-" + result;
 			}
 			return result;
 		}
