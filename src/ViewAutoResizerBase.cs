@@ -7,7 +7,7 @@ public abstract class ViewAutoResizerBase : MonoBehaviour {
 	/// </summary>
 	protected RectTransform transform;
 	
-	public float resizeSpeed = 0.25f;
+	public float resizeSpeed = 500f;
 	public Vector2 padding = Vector2.zero;
 
     /// <summary>
@@ -52,7 +52,7 @@ public abstract class ViewAutoResizerBase : MonoBehaviour {
     {
         if(resizeSpeed > 0f)
         {
-            return new Vector2(Utils.Maths.MoveTowards(transform.sizeDelta.x, targetSize.x, resizeSpeed * Time.unscaledTime), Utils.Maths.MoveTowards(transform.sizeDelta.y, targetSize.y, resizeSpeed * Time.unscaledTime));
+            return new Vector2(Utils.Maths.MoveTowards(transform.sizeDelta.x, targetSize.x, resizeSpeed * Time.unscaledDeltaTime), Utils.Maths.MoveTowards(transform.sizeDelta.y, targetSize.y, resizeSpeed * Time.unscaledDeltaTime));
         }
         return targetSize;
     }
