@@ -286,24 +286,24 @@ public static partial class Utils {
 
 		public static Vector2 Vector2FromString( string stringValue ) {
 			var match = System.Text.RegularExpressions.Regex.Match( stringValue, @"^[\(\{]([0-9\.\-eE]+),\s*([0-9\.\-eE]+)[\)\}]$" );
-			var esltSceneCoordinatesStrX = match.Groups[ 1 ].Value;
-			var esltSceneCoordinatesStrY = match.Groups[ 2 ].Value;
+			var xString = match.Groups[ 1 ].Value;
+			var yString = match.Groups[ 2 ].Value;
 
-			float esltSceneCoordinatesImageOffsetX = float.Parse( esltSceneCoordinatesStrX, System.Globalization.CultureInfo.InvariantCulture );
-			float esltSceneCoordinatesImageOffsetY = float.Parse( esltSceneCoordinatesStrY, System.Globalization.CultureInfo.InvariantCulture );
+			float x = float.Parse( xString, System.Globalization.CultureInfo.InvariantCulture );
+			float y = float.Parse( yString, System.Globalization.CultureInfo.InvariantCulture );
 
-			return new Vector2( esltSceneCoordinatesImageOffsetX, esltSceneCoordinatesImageOffsetY );
+			return new Vector2( x, y );
 		}
 
 		public static Vector2 Vector2FromiOSString( string stringValue ) {
 			var match = System.Text.RegularExpressions.Regex.Match( stringValue, @"^[\(\{]([0-9\.\-eE]+),\s*([0-9\.\-eE]+)[\)\}]$" );
-			var esltSceneCoordinatesStrX = match.Groups[ 1 ].Value;
-			var esltSceneCoordinatesStrY = match.Groups[ 2 ].Value;
+			var xString = match.Groups[ 1 ].Value;
+			var yString = match.Groups[ 2 ].Value;
 			
-			float esltSceneCoordinatesImageOffsetX = float.Parse( esltSceneCoordinatesStrX, System.Globalization.CultureInfo.InvariantCulture );
-			float esltSceneCoordinatesImageOffsetY = float.Parse( esltSceneCoordinatesStrY, System.Globalization.CultureInfo.InvariantCulture );
+			float x = float.Parse( xString, System.Globalization.CultureInfo.InvariantCulture );
+			float y = float.Parse( yString, System.Globalization.CultureInfo.InvariantCulture );
 			
-			return new Vector2( esltSceneCoordinatesImageOffsetX, esltSceneCoordinatesImageOffsetY );
+			return new Vector2( x, y );
 		}
 
 		[StructLayout( LayoutKind.Explicit )]
