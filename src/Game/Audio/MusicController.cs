@@ -174,7 +174,7 @@ namespace Game.Audio
             }
 
             // The sting controller is null when there is no game, so it is checked first.
-            if (stringController != null && stringController.timeSinceLastSting < StingController.kAverageStingLength)
+            if (stingController != null && stingController.timeSinceLastSting < StingController.kAverageStingLength)
             {
                 volume = 0;
             }
@@ -197,7 +197,7 @@ namespace Game.Audio
             get { return game != null ? game.gameController : null; }
         }
 
-        static StingController stringController
+        static StingController stingController
         {
             get { return game != null ? game.gameAudio.stingController : null; }
         }
