@@ -205,8 +205,8 @@ public static class TextMarkup
 			
 			// Set after one space. A hyphen seen while it is set is remembered, and the next space
 			// turns that hyphen into an em dash.
-			bool isDatabasingDash = false;
-			int dashCharacterNsquaredIndex = -1; //used to detect a hyphen between spaces and convert it to —
+			bool isDetectingDash = false;
+			int pendingHyphenIndex = -1; //used to detect a hyphen between spaces and convert it to —
 
 			for (int currIndex = 0; currIndex < chars.Length; currIndex++)
 			{
@@ -320,19 +320,19 @@ public static class TextMarkup
 					
 					spaceShouldAlwaysPrecedeEndQuoteAndSpace = false;
 					
-					if (isDatabasingDash)
+					if (isDetectingDash)
 					{
-						if (dashCharacterNsquaredIndex == currIndex-1)
+						if (pendingHyphenIndex == currIndex-1)
 						{
 							chars[currIndex-1] = '—';
-							dashCharacterNsquaredIndex = -1;
+							pendingHyphenIndex = -1;
 						}
 						
-						isDatabasingDash = false;
+						isDetectingDash = false;
 					}
 					else
 					{
-						isDatabasingDash = true;
+						isDetectingDash = true;
 					}
 				}
 				else
@@ -365,15 +365,15 @@ public static class TextMarkup
 
 				if (currChar != ' ')
 				{
-					if (isDatabasingDash)
+					if (isDetectingDash)
 					{
 						if (currChar == kHyphenCharacter)
 						{
-							dashCharacterNsquaredIndex = currIndex;
+							pendingHyphenIndex = currIndex;
 						}
 						else
 						{
-							isDatabasingDash = false;
+							isDetectingDash = false;
 						}
 					}
 					
