@@ -305,9 +305,9 @@ public class StoryTextLayoutController : LayoutGroup
         }
       } else {
         // if it's not a story text element then just set the ysize
-        var trectch = child as RectTransform;
-        if (trectch != null) {
-          SetChildAlongAxis(trectch, 1, y, trectch.rect.size.y);
+        var childRectTransform = child as RectTransform;
+        if (childRectTransform != null) {
+          SetChildAlongAxis(childRectTransform, 1, y, childRectTransform.rect.size.y);
         }
       }
 
@@ -364,14 +364,14 @@ public class StoryTextLayoutController : LayoutGroup
       _layoutChildren.Clear();
     }
 
-    foreach (RectTransform trectch in transform) {
-      var sentence = trectch.GetComponent<SentenceLayoutController>();
+    foreach (RectTransform childTransform in transform) {
+      var sentence = childTransform.GetComponent<SentenceLayoutController>();
       if (sentence != null) {
         //don't count choices as children until they're ready to display!
-        var stoch = trectch.GetComponent<StoryChoiceElement>();
+        var choiceElement = childTransform.GetComponent<StoryChoiceElement>();
         // A choice component that is disabled is laid out as an ordinary sentence.
-        if (stoch != null && stoch.enabled) {
-          _layoutChildren.Add(stoch);
+        if (choiceElement != null && choiceElement.enabled) {
+          _layoutChildren.Add(choiceElement);
         } else {
           _layoutChildren.Add(sentence);
         }
@@ -380,7 +380,7 @@ public class StoryTextLayoutController : LayoutGroup
         sentence.pixelEdgeAlignment = pixelEdgeAlignment;
       } else {
         //if it's not a story text element, count it
-        _layoutChildren.Add(trectch);
+        _layoutChildren.Add(childTransform);
       }
     }
   }
