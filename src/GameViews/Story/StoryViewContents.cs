@@ -485,18 +485,18 @@ namespace GameViews.Story
                 {
                     // Any style other than the two newspaper names uses the default heading
                     // prefab.
-                    StoryHeadingElement headingXaxis = this.headingElementPrefab;
+                    StoryHeadingElement headingPrefab = this.headingElementPrefab;
 
                     if (heading.styleName == "NewspaperTitle")
                     {
-                        headingXaxis = this.newspaperTitlePrefab;
+                        headingPrefab = this.newspaperTitlePrefab;
                     }
                     else if (heading.styleName == "NewspaperHeadline")
                     {
-                        headingXaxis = this.newspaperHeadlinePrefab;
+                        headingPrefab = this.newspaperHeadlinePrefab;
                     }
 
-                    StoryHeadingElement headingElement = Instantiate<StoryHeadingElement>(headingXaxis);
+                    StoryHeadingElement headingElement = Instantiate<StoryHeadingElement>(headingPrefab);
                     // The text is set only when the prefab has a text component.
                     if (headingElement.textComponent)
                     {
