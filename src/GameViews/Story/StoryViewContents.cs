@@ -83,9 +83,9 @@ namespace GameViews.Story
         {
             get
             {
-                if(!PlayerPrefs.HasKey("Text Speed"))
+                if(!PlayerPrefs.HasKey(global::GameViews.Settings.Impl.TextSpeedSlider.kTextSpeedPlayerPrefName))
                     return 1f;
-                return PlayerPrefs.GetFloat("Text Speed");
+                return PlayerPrefs.GetFloat(global::GameViews.Settings.Impl.TextSpeedSlider.kTextSpeedPlayerPrefName);
             }
         }
 
