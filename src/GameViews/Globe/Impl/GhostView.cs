@@ -206,10 +206,10 @@ namespace GameViews.Globe.Impl
                     Vector3 cameraForward = cameraTransform.forward;
                     // True when the point lies in front of the camera plane.
                     bool pointingTowardsCamera = Vector3.Dot(worldPos - cameraPos, cameraForward) > 0f;
-                    bool facingCamerasVillage = globeView.ShouldShowOverlayWithEarthNormal(normal);
+                    bool normalFacesCamera = globeView.ShouldShowOverlayWithEarthNormal(normal);
                     bool beingCloseEnough = (cameraPos - worldPos).sqrMagnitude <= Maths.Square(maxGhostDrawDistance);
                     bool notZoomedInOnCountry = Game.Static.globeCameraControls.mode != Game.GlobeCameraControls.Mode.Zoomed;
-                    return globeView.showMultiplayerLayer && pointingTowardsCamera && facingCamerasVillage && beingCloseEnough && notZoomedInOnCountry && !Game.Static.game.epilogueActive;
+                    return globeView.showMultiplayerLayer && pointingTowardsCamera && normalFacesCamera && beingCloseEnough && notZoomedInOnCountry && !Game.Static.game.epilogueActive;
                 }
                 return false;
             }
