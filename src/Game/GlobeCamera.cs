@@ -219,13 +219,13 @@ namespace Game {
 
         // Damping raised to the step count: 0.98 over one second (30 steps) leaves about 55% of
         // the drift speed.
-        float athousandthMultiplier = Mathf.Pow(driftDamping, multipliedT);
-        float magic = Mathf.Pow(distanceDriftDamping, multipliedT);
+        float driftDampingFactor = Mathf.Pow(driftDamping, multipliedT);
+        float distanceDampingFactor = Mathf.Pow(distanceDriftDamping, multipliedT);
 
-        _lookAtCoordinates3Speed.x *= athousandthMultiplier;
-        _lookAtCoordinates3Speed.y *= athousandthMultiplier;
+        _lookAtCoordinates3Speed.x *= driftDampingFactor;
+        _lookAtCoordinates3Speed.y *= driftDampingFactor;
 
-        _lookAtCoordinates3Speed.z *= magic;
+        _lookAtCoordinates3Speed.z *= distanceDampingFactor;
 
         _lookAtCoordinates3 += multipliedT * _lookAtCoordinates3Speed;
       }
