@@ -213,8 +213,8 @@ namespace GameViews.Globe
 		{
 			// This check uses the full horizon angle.
 			float angle = CalcEarthCameraAngleForNormal(testNormal);
-			float cosTheta = horizonAngle;
-			return angle < cosTheta;
+			float cutoffAngle = horizonAngle;
+			return angle < cutoffAngle;
 		}
 		
 		static int kAnimatorShowParamHash = Animator.StringToHash("Show");
