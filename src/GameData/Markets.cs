@@ -153,15 +153,15 @@ namespace GameData {
             }
             else if (includesItem && !isSaleMarketForItem) {
                 // City distance shifted by up to ±0.25 and clamped to [0, 1].
-                float eastabb = Mathf.Clamp(currentLocation.distanceEastOfLondon + (rand - 0.5f) / 2f, 0f, 1f);
+                float jitteredDistanceEast = Mathf.Clamp(currentLocation.distanceEastOfLondon + (rand - 0.5f) / 2f, 0f, 1f);
 
                 if (selling && item.type == ItemType.Timetable) {
                     // Timetables sell back at their base price wherever they are stocked.
                     priceFactor = 1;
                 }
                 else {
-                    // Factor runs from 0.8 at eastabb 0 up to 4 at eastabb 1.
-                    priceFactor = Mathf.Lerp(kProbabiltyOfIncludingLocationSpecificValuable, 4, eastabb);
+                    // Factor runs from 0.8 at jitteredDistanceEast 0 up to 4 at jitteredDistanceEast 1.
+                    priceFactor = Mathf.Lerp(kProbabiltyOfIncludingLocationSpecificValuable, 4, jitteredDistanceEast);
                 }
             } 
             else {
