@@ -1220,7 +1220,7 @@ namespace Game
 				
 			// Assumes a city named "London" exists; otherwise GetGameObject is called on whatever
 			// the lookup returns.
-			var citylines = globeView.cityManager.GetCityWithName ("London").GetGameObject ();
+			var londonObject = globeView.cityManager.GetCityWithName ("London").GetGameObject ();
 
 			var introSequenceLength = introView.sequenceLength;
 			// Timers are set relative to the intro length L: the camera descent lasts L+3 s, the
@@ -1232,7 +1232,7 @@ namespace Game
 			var citySelectedDistanceTime = startCameraZoomTotalSequenceTime - 10f; // should end at minimal zoom
 			var timeBeforeShowingCities = citySelectedDistanceTime - 3f;
 
-			globeCameraControls.StartPrologueDescentWithDurationTargetObject (startCameraZoomTotalSequenceTime, citylines);
+			globeCameraControls.StartPrologueDescentWithDurationTargetObject (startCameraZoomTotalSequenceTime, londonObject);
 
 			AddTimer (() => {
 				PrologueShowCities ();
