@@ -242,14 +242,14 @@ namespace GameViews.Story
       IList<object> contentObjects = FormattedContentObjectsFromChunk(chunk);
       _contents.ConfirmContentObjects(contentObjects, startInline);
 
-      // Options whose parsed title is empty are dropped. anyoIdx keeps the flags aligned with
+      // Options whose parsed title is empty are dropped. keptOptionIndex keeps the flags aligned with
       // optionList. With three options where the second parses empty, the flags read [first,
       // third, false].
       List<Teltedor.StoryOption> chunkOptions = (story.state.LatestChunk.Options != null) ? story.state.LatestChunk.Options : new List<Teltedor.StoryOption>();
       int numOptions = (chunkOptions != null) ? chunkOptions.Count : 0;
       var optionList = new List<string>(numOptions);
       bool[] optionsAreInline = new bool[numOptions];
-      int anyoIdx = 0;
+      int keptOptionIndex = 0;
       if (numOptions > 0) {
         foreach (Teltedor.StoryOption storyOption in chunkOptions) {
           string title = storyOption.title + " ...";
@@ -257,8 +257,8 @@ namespace GameViews.Story
           if (option.Length == 0)
             continue;
           optionList.Add(option);
-          optionsAreInline[anyoIdx] = IsOptionInline(storyOption);
-          anyoIdx++;
+          optionsAreInline[keptOptionIndex] = IsOptionInline(storyOption);
+          keptOptionIndex++;
         }
       }
 
