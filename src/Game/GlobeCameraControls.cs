@@ -358,8 +358,8 @@ namespace Game
                 }
 
                 // figure out how close we are to the ideal latitude - if we are close, slow heading changes right down
-                var looAtDiffToIdealMode = Utils.Maths.Wrap(globeCamera.lookAtCoordinates.y, -0.5f, 0.5f);
-                float absDifference = Mathf.Abs(looAtDiffToIdealMode);
+                var latitudeOffsetFromIdeal = Utils.Maths.Wrap(globeCamera.lookAtCoordinates.y, -0.5f, 0.5f);
+                float absDifference = Mathf.Abs(latitudeOffsetFromIdeal);
                 var normClampedNearnessToIdealPos = Utils.Maths.NormClamp(absDifference, 0, 0.2f); // when near coords, start slowing down/stopping
                 maxDriftSpeed = normClampedNearnessToIdealPos * kFastHeadingSettleSpeed;
                 rollHeadingAcceleration = normClampedNearnessToIdealPos * kFastRollHeadingAcceleration;
