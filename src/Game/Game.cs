@@ -773,11 +773,11 @@ namespace Game {
 			_savesAreDisabled = true;
 			U3D.Threading.Tasks.Task.Run(() => {
 				var query = ParseObject.GetQuery(uploadObjectClassName);
-				query.GetAsync(saveRefId).ContinueWith(task1 => {
-					if (task1.IsCompleted) { //If query succeeds
-						var gameObject = task1.Result;
-						if (gameObject != null) {
-							var parseFile = gameObject["SaveData"] as ParseFile;
+				query.GetAsync(saveRefId).ContinueWith(queryTask => {
+					if (queryTask.IsCompleted) { //If query succeeds
+						var uploadObject = queryTask.Result;
+						if (uploadObject != null) {
+							var parseFile = uploadObject["SaveData"] as ParseFile;
 							if (parseFile != null) {
 								byte[] saveData;
 								// The download runs off the main thread. Replacing saves and
