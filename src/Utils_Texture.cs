@@ -14,9 +14,9 @@ public static partial class Utils {
 		}
 		
 		public static void LayerTextures( InputBlendTexture[] inputBlendTextures, Texture2D outputTexture ) {
-			var originalSize = inputBlendTextures[ 0 ].texture;
-			var width = originalSize.width;
-			var height = originalSize.height;
+			var firstTexture = inputBlendTextures[ 0 ].texture;
+			var width = firstTexture.width;
+			var height = firstTexture.height;
 			
 			var rtArbitraryTemp = RenderTexture.GetTemporary( width, height );
 			LayerTextures( inputBlendTextures, rtArbitraryTemp );
