@@ -19,9 +19,9 @@ public static partial class Utils {
 		}
 
 		public static UnityEngine.Vector3 SphericalLerp( UnityEngine.Vector3 from, UnityEngine.Vector3 to, float alpha ) {
-  			var transform = UnityEngine.Quaternion.FromToRotation( from, to );
-			transform = UnityEngine.Quaternion.Lerp( UnityEngine.Quaternion.identity, transform, alpha );
-			return transform * from;
+  			var rotation = UnityEngine.Quaternion.FromToRotation( from, to );
+			rotation = UnityEngine.Quaternion.Lerp( UnityEngine.Quaternion.identity, rotation, alpha );
+			return rotation * from;
 		}
 
         public static UnityEngine.Vector3 SphericalLerpClamp( UnityEngine.Vector3 from, UnityEngine.Vector3 to, float alpha ) {
