@@ -82,13 +82,13 @@ public static partial class Utils {
         }
 
         public static Type DoLoadFromString< Type >( string loadData ) {
-			var jsonString  = JToken.Parse( loadData );
-			return DoLoadFromToken< Type >( jsonString );
+			var token  = JToken.Parse( loadData );
+			return DoLoadFromToken< Type >( token );
 		}
 
 		public static void DoLoadFromStringToInstance< Type >( ref Type targetInstance, string dataToLoad ) {
-			var jsonString  = JToken.Parse( dataToLoad );
-			DoLoadFromTokenToInstance( ref targetInstance, jsonString );
+			var token  = JToken.Parse( dataToLoad );
+			DoLoadFromTokenToInstance( ref targetInstance, token );
 		}
 
 		// Saves or loads the value under saveKey in rootSaveData, according to 'operation'
