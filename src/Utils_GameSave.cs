@@ -113,9 +113,9 @@ public static partial class Utils {
 
 		// Deserialise from a JSON object
 		public static TargetType DoLoadFor< TargetType >( JToken rootSaveData, string saveKey ) {
-			TargetType dummy = default( TargetType );
-			DoSaveOrLoadFor( ref dummy, rootSaveData, saveKey, Operation.Load );
-			return dummy;
+			TargetType value = default( TargetType );
+			DoSaveOrLoadFor( ref value, rootSaveData, saveKey, Operation.Load );
+			return value;
 		}
 
 		public static void DoLoadFor< TargetType >( ref TargetType value, JToken rootSaveData, string saveKey ) {
