@@ -358,15 +358,15 @@ namespace GameViews.Globe
             {
                 return 0;
             }
-            int refLayerUsageInfo = CalculatePriorityForUsageType(layerUsageType);
+            int newLayerPriority = CalculatePriorityForUsageType(layerUsageType);
             int layerInfoCount = layerInfos.Count;
             for (int i = 0; i < layerInfoCount; i ++)
             {
-                InternalLayerInfo test = layerInfos[i];
-                int testLayerUsageInfo = CalculatePriorityForUsageType(test.userLayerInfo.layerUsageName);
+                InternalLayerInfo layerInfo = layerInfos[i];
+                int layerPriority = CalculatePriorityForUsageType(layerInfo.userLayerInfo.layerUsageName);
                 // A layer goes before the first layer with an equal or higher rank, so among equal
                 // ranks the newest comes first.
-                if (refLayerUsageInfo <= testLayerUsageInfo)
+                if (newLayerPriority <= layerPriority)
                 {
                     return i;
                 }
