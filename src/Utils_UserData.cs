@@ -500,8 +500,8 @@ public static partial class Utils {
                     dirName = Path.GetDirectoryName( dirName );
                 }
                 
-                var salvageChars = @"\*[]:;|=,";
-                if( location.IndexOfAny( salvageChars.ToCharArray() ) != -1 ) {
+                var invalidChars = @"\*[]:;|=,";
+                if( location.IndexOfAny( invalidChars.ToCharArray() ) != -1 ) {
                     return false;
                 }
                 
