@@ -130,8 +130,8 @@ namespace GameViews.Cloud
             
             // Per-cloud random offset of up to ±0.05 of parent height keeps clouds on the same
             // path from overlapping exactly.
-            var gameNoise = Mathf.Lerp(-0.5f * amplitude1, 0.5f * amplitude1, _yNorm);
-            var totalYNoise = yNorm + gameNoise;
+            var cloudOffset = Mathf.Lerp(-0.5f * amplitude1, 0.5f * amplitude1, _yNorm);
+            var totalYNoise = yNorm + cloudOffset;
 
             var parentRect = _parentRectTransform.rect;
             float x = Utils.Maths.Lerp (parentRect.min.x, parentRect.max.x, _xNorm);
