@@ -242,19 +242,19 @@ namespace GameViews.Globe.Impl
 
 					if (showIncidentBreadcrumbTrail)
 					{
-						var incidents2 = breadcrumbTrailIncidents;
+						var trailIncidents = breadcrumbTrailIncidents;
 						// index < Count stops trail mode from making more attempts than there are
 						// entries.
-						if(incidents2 != null && index < incidents2.Count && incidents2.Count > 0)
+						if(trailIncidents != null && index < trailIncidents.Count && trailIncidents.Count > 0)
 						{
-							if (_currIncidentBreadcrumbTrailShowIndex >= incidents2.Count)
+							if (_currIncidentBreadcrumbTrailShowIndex >= trailIncidents.Count)
 							{
 								// If we're at the end, we're doing re-runs. Loop back to start.
 								if (index == 0)
 								{
 									// Wrap only on the first attempt, so one tick cannot loop the
 									// trail twice.
-									_currIncidentBreadcrumbTrailShowIndex = _currIncidentBreadcrumbTrailShowIndex % incidents2.Count;
+									_currIncidentBreadcrumbTrailShowIndex = _currIncidentBreadcrumbTrailShowIndex % trailIncidents.Count;
 								}
 								else
 								{
@@ -262,7 +262,7 @@ namespace GameViews.Globe.Impl
 									break;
 								}
 							}
-							incidentCandidate = incidents2[_currIncidentBreadcrumbTrailShowIndex];
+							incidentCandidate = trailIncidents[_currIncidentBreadcrumbTrailShowIndex];
 
 							// Skip forward in time a bit
 							{
