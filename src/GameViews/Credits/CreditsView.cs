@@ -21,9 +21,9 @@ namespace GameViews.Credits
 
         private void Awake()
         {
-            GameObject Canvas = gameObject.FindChildWithName("Canvas");
-            GameObject CreditsView = Canvas.FindChildWithName("CreditsView");
-            showHideAnimator = CreditsView.GetComponent<Animator>();
+            GameObject canvas = gameObject.FindChildWithName("Canvas");
+            GameObject creditsView = canvas.FindChildWithName("CreditsView");
+            showHideAnimator = creditsView.GetComponent<Animator>();
         }
 
         public void ClickCloseButton()
