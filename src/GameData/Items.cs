@@ -109,7 +109,7 @@ namespace GameData
             {
                 float sizeOfHeldItems = (float)ItemUtils.SumOfSizesOf<IItem>(HeldItemsInItemSet(itemSet));
                 float sizeOfFullSet = (float)ItemUtils.SumOfSizesOf<IItem>(itemSet.items);
-                scoreForItemsHeld = (float)sizeOfHeldItems / (float)sizeOfFullSet;
+                scoreForItemsHeld = sizeOfHeldItems / sizeOfFullSet;
             
                 if (sizeOfFullSet != sizeOfHeldItems)
                 {
