@@ -90,16 +90,15 @@ namespace GameViews.Globe
             {
                 _currParticleAlpha = newAlpha;
 
-                var particlesCont = _particleSystem;
                 var particles = _particleBuffer;
-                int num = particlesCont.GetParticles(particles);
+                int num = _particleSystem.GetParticles(particles);
                 for (int i = 0; i < num; i++)
                 {
                     Color newColor = particles[i].startColor;
                     newColor.a = newAlpha;
                     particles[i].startColor = newColor;
                 }
-                particlesCont.SetParticles(particles, num);
+                _particleSystem.SetParticles(particles, num);
             }
         }
 

@@ -36,12 +36,10 @@ namespace GameViews.Market
 
         protected override void Update()
         {
-            var rtInfo = rectTransform;
-
             // The market panel's height is the sum of its title, subtitle and grid heights,
             // updated every frame before the base Update.
             float newHeight = titleText.rectTransform.GetHeight() + subtitleText.rectTransform.GetHeight() + marketItemGrid.rectTransform.GetHeight();
-            rtInfo.SetHeight(newHeight);
+            rectTransform.SetHeight(newHeight);
 
             base.Update();
         }
