@@ -99,7 +99,7 @@ public static partial class Utils {
 		}
 
 		public static Utils.Time ForMicroseconds( long microseconds ) {
-			return new Utils.Time( microseconds * 1000L );
+			return new Utils.Time( microseconds * nanosecondsPerMicrosecond );
 		}
 
 		public static Utils.Time ForMicroseconds( float microseconds ) {
@@ -111,7 +111,7 @@ public static partial class Utils {
 		}
 
 		public static Utils.Time ForMilliseconds( long milliseconds ) {
-			return new Utils.Time( milliseconds * 1000000L );
+			return new Utils.Time( milliseconds * nanosecondsPerMillisecond );
 		}
 
 		public static Utils.Time ForMilliseconds( float milliseconds ) {
@@ -123,7 +123,7 @@ public static partial class Utils {
 		}
 
 		public static Utils.Time ForSeconds( long seconds ) {
-			return new Utils.Time( seconds * 1000000000L );
+			return new Utils.Time( seconds * nanosecondsPerSecond );
 		}
 
 		public static Utils.Time ForSeconds( float seconds ) {
@@ -204,7 +204,7 @@ public static partial class Utils {
 		}
 
 		public long microseconds {
-			get { return nanoseconds / 1000L; }
+			get { return nanoseconds / nanosecondsPerMicrosecond; }
 		}
 
 		public float microsecondsFloat {
@@ -216,7 +216,7 @@ public static partial class Utils {
 		}
 
 		public long milliseconds {
-			get { return nanoseconds / 1000000L; }
+			get { return nanoseconds / nanosecondsPerMillisecond; }
 		}
 
 		public float millisecondsFloat {
@@ -228,7 +228,7 @@ public static partial class Utils {
 		}
 
 		public long seconds {
-			get { return nanoseconds / 1000000000L; }
+			get { return nanoseconds / nanosecondsPerSecond; }
 		}
 
 		public float secondsFloat {
