@@ -62,10 +62,9 @@ namespace Game.Luggage
 		
 		#region Public Members
 		/// <summary>
-		/// Slots are numbered row by row. For example, (1,1) gives 5. The 4 must stay equal to
-		/// kNumColumns, or positions in different rows can share an index and sorting breaks.
+		/// Slots are numbered row by row, kNumColumns to a row. For example, (1,1) gives 5.
 		/// </summary>
-		public int slotIndex { get { return (4 * y) + x; } }
+		public int slotIndex { get { return (kNumColumns * y) + x; } }
 		
 		public bool IsValid()
 		{
