@@ -127,8 +127,8 @@ namespace GameViews.Cloud {
 		{
 			MenuMode newMenuMode = MenuMode.Hidden;
 
-			// targetObject may be null. The city lookup guards against this, but the PlayerDot
-			// lookup has no such check.
+			// targetObject may be null. The PlayerDot lookup needs no check of its own, as
+			// GetComponentWhichImplements returns null for a null object.
 			var targetObject = game.globeCameraControls.targetObject;
 			var playerTarget = targetObject.GetComponentWhichImplements<global::GameViews.Globe.PlayerDot>();
 			var atPlayer = playerTarget != null;
