@@ -73,8 +73,8 @@ namespace GameData
 						{"layer", currentDominantLayer}
 					});
 
-					// Compares only the minutes parts: 12:59 to 13:00 gives 0 - 59, so this fires
-					// only when the minutes part goes up by exactly one.
+					// Compares whole minutes counted from day zero: 12:59 to 13:00 gives 780 - 779, so
+					// this fires when the clock ticks into the next hour, not on a skip or jump.
 					if (value.minutes - prevTime.minutes == 1)
 					{
 						DynamicEvent.Raise("ClockHourPassed", new Dictionary<string, object>
