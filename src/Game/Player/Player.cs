@@ -3241,8 +3241,8 @@ namespace Game.Player {
 			private set {
 				// The story counter never goes negative. Overspending leaves it at 0. The cash in
 				// gameData is still set from the unclamped value.
-				int expression = Math.Max((int)value.pence, 0);
-				EditInkCounter("money", expression);
+				int clampedPence = Math.Max((int)value.pence, 0);
+				EditInkCounter("money", clampedPence);
 				gameData.money.SetCurrentAvailableCash(value);
 			}
 		}
