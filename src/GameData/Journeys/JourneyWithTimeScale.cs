@@ -458,8 +458,8 @@ namespace GameData.Journeys
 			FindProgressRecordsForProgress(progress, out lowerProgressRecord, out higherProgressRecord);
 			
 			// Due to finding progress records, we know this is going to be between 0 and 1...
-			double progressWithinProgressRecordsPositionals = Maths.ConvertBetweenRanges(progress, lowerProgressRecord.progress, higherProgressRecord.progress, 0, 1);
-			return Time.Lerp(lowerProgressRecord.time, higherProgressRecord.time, progressWithinProgressRecordsPositionals);
+			double progressWithinProgressRecords = Maths.ConvertBetweenRanges(progress, lowerProgressRecord.progress, higherProgressRecord.progress, 0, 1);
+			return Time.Lerp(lowerProgressRecord.time, higherProgressRecord.time, progressWithinProgressRecords);
 		}
 
 		//### DISTANCE / PROGRESS
