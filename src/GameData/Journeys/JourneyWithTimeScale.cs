@@ -614,7 +614,7 @@ namespace GameData.Journeys
 			// A) no surface routes
 			// B) user changed surface routes.
 			
-			// Step 1 - did more data files with filled out routes save this way, make sure we find the route
+			// Did more data files with filled out routes save this way, make sure we find the route
 			IList<Utils.Pair<string, float>> sectionProgressPerDistanceScalarList = new List<Utils.Pair<string, float>>();
 			//Load Timing Data
 			IList<object> timedRouteSectionList = (IList<object>) journeyParseData["timedRouteSections"];
