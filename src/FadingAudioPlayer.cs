@@ -22,11 +22,7 @@ public class FadingAudioPlayer : MonoBehaviour
 	bool _playing;
 	bool _sleeping;
 
-	public AudioClip clip
-	{
-		get { return _audioSource.clip; }
-		set { _audioSource.clip = value; }
-	}
+	public AudioClip clip { get { return _audioSource.clip; } set { _audioSource.clip = value; } }
 	public bool loop { set { _audioSource.loop = value; } }
 	public float time { set { _audioSource.time = value; } }
 

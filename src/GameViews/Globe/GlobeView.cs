@@ -213,8 +213,7 @@ namespace GameViews.Globe
 		{
 			// This check uses the full horizon angle.
 			float angle = CalcEarthCameraAngleForNormal(testNormal);
-			float cutoffAngle = horizonAngle;
-			return angle < cutoffAngle;
+			return angle < horizonAngle;
 		}
 		
 		static int kAnimatorShowParamHash = Animator.StringToHash("Show");

@@ -73,8 +73,7 @@ namespace GameViews.InfoCard
 			
 			// Once fully hidden, jumps instantly to the best card, so the strip opens already
 			// positioned there.
-			var bestCard = GetBestTargetCard();
-			if (bestCard != null) TweenToCardView(bestCard, 0);
+			TweenToCardView(GetBestTargetCard(), 0);
 		}
 
 
@@ -179,6 +178,8 @@ namespace GameViews.InfoCard
 		
 		private void TweenToCardView(InfoCardView infoCardView, float time = 0.4f)
 		{
+			// With no card views there is no card to bring to the centre.
+			if (infoCardView == null) return;
 			// Content is moved by the negative of the card's local x to bring that card to the
 			// centre.
 			var cardViewPosition = -(infoCardView.GetComponent<RectTransform>()).localPosition.x;
@@ -236,7 +237,7 @@ namespace GameViews.InfoCard
 			{
 				// If the number of sub-views is different (including 0),
 				// then scroll the scroll view back to the central subview.
-				CoroutineHelper.DelayFrame(() => { var bestCard = GetBestTargetCard(); if (bestCard != null) TweenToCardView(bestCard, time:0f); }, frameCount:1);
+				CoroutineHelper.DelayFrame(() => TweenToCardView(GetBestTargetCard(), time:0f), frameCount:1);
 			}
 		}
 		
