@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 
 using BSON = Newtonsoft.Json.Bson;
@@ -33,9 +34,10 @@ public static partial class Utils {
 			return DoLoadFromToken< Type >( jsonToken );
 		}
 		
-		public static void DoLoadFromUserDataToInstance< Type >( Type targetInstance, string userDataLocation ) {
+		public static Type DoLoadFromUserDataToInstance< Type >( Type targetInstance, string userDataLocation ) {
 			var jsonToken = DoLoadAsRawData( userDataLocation );
 			DoLoadFromTokenToInstance( ref targetInstance, jsonToken );
+			return targetInstance;
 		}
 
 		public static string DoLoadDescriptionFromUserData( string userDataLocation ) {
@@ -230,8 +232,30 @@ public static partial class Utils {
 				// This means new types take the kind of new'd class into account when saving, rather than the
 				// class that declared it
 				jsonSerializerSettings.TypeNameHandling = TypeNameHandling.All;
+				jsonSerializerSettings.SerializationBinder = new SaveTypesBinder();
 
 				return JsonSerializer.Create( jsonSerializerSettings );
+			}
+
+			// Saves name the types they hold. Only the game's own types, value types, strings and the
+			// generic collections of these are bound, so loaded data can't have any other type created.
+			public class SaveTypesBinder : Newtonsoft.Json.Serialization.DefaultSerializationBinder {
+				public override Type BindToType( string assemblyName, string typeName ) {
+					var type = base.BindToType( assemblyName, typeName );
+					if( !IsSaveType( type ) ) {
+						throw new JsonSerializationException( "Type not allowed in save data: " + type );
+					}
+					return type;
+				}
+
+				static bool IsSaveType( Type type ) {
+					if( type.IsArray ) {
+						return IsSaveType( type.GetElementType() );
+					}
+					bool isAllowed = type.Assembly == typeof( Utils ).Assembly || type.IsValueType || type == typeof( string )
+						|| ( type.IsGenericType && type.Namespace.StartsWith( "System.Collections" ) );
+					return isAllowed && type.GetGenericArguments().All( IsSaveType );
+				}
 			}
 
 			public class CustomSaveJsonConverter : JsonConverter {
