@@ -152,7 +152,7 @@ public class ClueGeneration : MonoBehaviour, IClueGeneration
 			foreach (IItem item in items) {
 				if (item.type != ItemType.Precious & item.type != ItemType.Story &&
 					!DoExistingCluesIncludeOneOfTypeAboutItem(existingClues, clueType, item)) {
-					Clue clue = Clue.CreateClueForPreciousItemAvailableItemAtCity(item, city);
+					Clue clue = Clue.CreateClueForItemSellingForGoodMoneyAtCity(item, city);
 					eligibleClues.Add(clue);
 				}
 			}

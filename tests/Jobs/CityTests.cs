@@ -235,6 +235,24 @@ public class CityTests {
 		}
 	}
 
+	/// Carrying silk, which sells well in New York, gives one clue that it sells there, and not again once told.
+	[UnityTest]
+	public IEnumerator ASellingClueNamesTheCarriedItemOnce() {
+		try {
+			yield return GameRun.NewTrip();
+			var silk = GameResources.Static.itemData.items[ "bolt_of_silk" ];
+			var newYork = GameResources.Static.mapData.cities[ "NewYork" ];
+			GameRun.player.ObtainItem( silk, 1 );
+			var clueGeneration = (ClueGeneration)GameData.Static.clueGeneration;
+			var clues = clueGeneration.ClueForCityOfType( newYork, GameData.Clues.Clue.ClueType.DataCityMarketCanSellForGoodMoney, null );
+			Assert.AreEqual( GameData.Clues.Clue.ClueType.DataCityMarketCanSellForGoodMoney, clues.Single().clueType );
+			Assert.AreSame( silk, clues.Single().item );
+			CollectionAssert.IsEmpty( clueGeneration.ClueForCityOfType( newYork, GameData.Clues.Clue.ClueType.DataCityMarketCanSellForGoodMoney, clues ) );
+		} finally {
+			GameRun.End();
+		}
+	}
+
 	[UnityTest]
 	public IEnumerator ARevealStartedWhenTheLastOneCompletesRunsToItsEnd() {
 		try {

@@ -286,6 +286,12 @@ namespace GameData.Clues {
             return clue;
         }
 
+        public static Clue CreateClueForItemSellingForGoodMoneyAtCity(IItem item, ICityInfo sellAtCity) {
+            Clue clue = CreateClueWithType(ClueType.DataCityMarketCanSellForGoodMoney, sellAtCity);
+            clue._item = item;
+            return clue;
+        }
+
         /// <summary>
         /// Mirrors the constructor: reference fields are written by name and only when set. Fixed
         /// text and speaker are always written, even when null.
