@@ -93,6 +93,27 @@ public class TravelTests {
 		}
 	}
 
+	/// A story on the way to Paris diverts the train to Lisbon; the trip saved then is loaded again and goes on
+	/// to Lisbon.
+	[UnityTest]
+	public IEnumerator ADivertedJourneyGoesOnWhenItsSaveIsLoaded() {
+		try {
+			yield return ReadyToLeaveLondon();
+			yield return Depart( "Paris" );
+			GameRun.game.story.TriggerAction( "ChangeDestination", new Dictionary<string, object> { { "to", "Lisbon" }, { "duration", 2 } } );
+			var diverted = GameRun.player.activeJourney.journey.name;
+			Command( "SaveGame" );
+			UnityEngine.SceneManagement.SceneManager.LoadScene( "Game" );
+			yield return null;
+			yield return GameRun.UntilSetUp();
+			Assert.AreEqual( diverted, GameRun.player.activeJourney.journey.name );
+			yield return ContinueStoriesUntil( () => GameRun.player.currentCity != null, 300f, "arrival in Lisbon" );
+			Assert.AreEqual( City( "Lisbon" ), GameRun.player.currentCity );
+		} finally {
+			GameRun.End();
+		}
+	}
+
 	[UnityTest]
 	public IEnumerator SailingHomeFromNewYorkCompletesTheTrip() {
 		int completed = 0;

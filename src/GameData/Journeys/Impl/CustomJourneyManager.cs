@@ -80,6 +80,10 @@ namespace GameData.Journeys.Impl
 					customJourneyInfosHelper = saveData.DoLoadFor<IDictionary<string, IJourneyInfo>>("customJourneyInfos");
 				}
 			}
+			else
+			{
+				Utils.Save.DoSaveFor(customJourneyInfosHelper, saveData, "customJourneyInfos");
+			}
 		}
 
 		public IDictionary<string, IJourneyInfo> customJourneyInfosHelper
