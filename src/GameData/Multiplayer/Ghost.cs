@@ -366,17 +366,19 @@ namespace GameData.Multiplayer
 
 			parsePlaythrough.FetchAsync().ContinueWith( (parseResult) => {
 
-				// The callback runs after the fetch finishes, and it can run on a thread other
-				// than Unity's main thread.
-				UpdateFromParseObject( parsePlaythrough );
+				// The callback runs after the fetch finishes, on a thread other than Unity's main
+				// thread, so the ghost is updated back on the main thread.
+				U3D.Threading.Tasks.Task.RunInMainThread( () => {
+					UpdateFromParseObject( parsePlaythrough );
 
-				DynamicEvent.Raise( kEvent_GhostDidRefresh );
+					DynamicEvent.Raise( kEvent_GhostDidRefresh );
 
-				// Only ghosts that already have a local save are written back, which keeps the
-				// stored copy in step with the cloud.
-				if( savedOffline ){
-					multiplayerData.UpdateGhost( this );
-				}
+					// Only ghosts that already have a local save are written back, which keeps the
+					// stored copy in step with the cloud.
+					if( savedOffline ){
+						multiplayerData.UpdateGhost( this );
+					}
+				});
 
 			});
 		}

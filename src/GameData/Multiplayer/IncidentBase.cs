@@ -65,7 +65,7 @@ namespace GameData.Multiplayer
 
 
 		/// <summary>
-		/// Any game event outside the fixed set, null included, counts as Regular priority.
+		/// Any game event outside the fixed set, null included, counts as Low priority.
 		/// </summary>
 		public IncidentPriority incidentPriority {
 			get { return highPriorityEvents.Contains( gameEvent ) 
